@@ -1,0 +1,8 @@
+using UnityEngine;
+
+public class PointerHolder : MonoBehaviour
+{
+    public GameObject pointerRoot;
+    public GameObject pointer;
+    public GameObject pointerTip;
+}

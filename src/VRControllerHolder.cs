@@ -1,0 +1,7 @@
+using UnityEngine;
+
+public class VRControllerHolder : MonoBehaviour
+{
+    public GameObject controllerRight;
+    public GameObject controllerLeft;
+}
