@@ -1,0 +1,20 @@
+public enum CompetitionType
+{
+    Total_Weight,
+    Free,
+    Total_Amount,
+    Only_Perch_Quantity,
+    Only_Ruffe_Quantity,
+    Only_Pike_Quantity,
+    Biggest_Fish,
+    Three_Biggest,
+    Most_Species,
+    Only_Perch,
+    Only_Trout,
+    Only_Pike,
+    Only_Mormushka,
+    Only_Balanced,
+    Only_Smelt,
+    Total_Amount_Smelt,
+    Only_Perch_Bass
+}

@@ -1,0 +1,2 @@
+global using static CompetitionSetup;
+global using IceEngine;

@@ -1,0 +1,9 @@
+namespace IceEngine
+{
+    /// <summary>
+    /// The lobby manager that Game attaches to itself.
+    /// </summary>
+    public class MobileLobbyManager : LobbyManager
+    {
+    }
+}

@@ -1,0 +1,9 @@
+namespace IceEngine
+{
+    /// <summary>
+    /// Achievement manager for platforms without an achievement service: counters only.
+    /// </summary>
+    public class NullAchievementManager : AchievementManager
+    {
+    }
+}

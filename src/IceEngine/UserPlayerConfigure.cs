@@ -1,0 +1,24 @@
+namespace IceEngine
+{
+    /// <summary>
+    /// The local user's player data.
+    /// </summary>
+    public class UserPlayerConfigure
+    {
+        static UserPlayerConfigure instance;
+
+        public static UserPlayerConfigure Instance
+        {
+            get
+            {
+                if (instance == null)
+                {
+                    instance = new UserPlayerConfigure();
+                }
+                return instance;
+            }
+        }
+
+        public Inventory UserInventory { get; } = new Inventory();
+    }
+}

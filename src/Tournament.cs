@@ -1,0 +1,6 @@
+/// <summary>
+/// A tournament in progress (Game.CurrentTournament).
+/// </summary>
+public class Tournament
+{
+}
