@@ -23,6 +23,24 @@ public static class Program
     {
         Prefab("MyNetworkManager", go => go.AddComponent<MyNetworkManager>());
         Prefab("SoundEffects", go => go.AddComponent<SoundTable>().music = new[] { new AudioClip() });
+        Prefab("CharacterSetup", go =>
+        {
+            var setup = go.AddComponent<CharacterSetup>();
+            setup.colors = new[] { Item<CustomizationColor>("FFFFFF") };
+            setup.colors[0].color = Color.white;
+            setup.skins = new[] { Item<CustomizationSkin>("DefaultSkin") };
+            setup.skins[0].isMale = true;
+            setup.hats = new[] { Item<CustomizationHat>("DefaultHat") };
+            setup.charms = new[] { Item<CustomizationCharm>("DefaultCharm") };
+        });
+        Prefab("Levels/MapData", go => go.AddComponent<MapData>().depthGradient = new Gradient());
+    }
+
+    static T Item<T>(string id) where T : CustomizationObject
+    {
+        var item = ScriptableObject.CreateInstance<T>();
+        item.id = id;
+        return item;
     }
 
     static void Prefab(string path, Action<GameObject> build)

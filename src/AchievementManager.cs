@@ -14,4 +14,12 @@ public class AchievementManager : MonoBehaviour
     {
         Instance = this;
     }
+
+    /// <summary>
+    /// Records that the campfire of a level has been lit.
+    /// </summary>
+    public void AddCampfireFromMap(string levelId)
+    {
+        PlayerPrefs.SetInt("Campfire" + levelId, 1);
+    }
 }

@@ -5,4 +5,8 @@ using UnityEngine;
 /// </summary>
 public class LevelScene : MonoBehaviour
 {
+    /// <summary>
+    /// Whether the online round has started.
+    /// </summary>
+    public static bool HasStarted { get; set; }
 }

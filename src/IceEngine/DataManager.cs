@@ -28,6 +28,7 @@ namespace IceEngine
         {
             var storage = new BinaryStorage(Path.Combine(Application.persistentDataPath, SAVE_FILE));
             Configure.Instance.Load(storage);
+            CharacterSetup.Instance.Load(storage);
         }
     }
 }

@@ -1,3 +1,5 @@
+using System;
+
 namespace IceEngine
 {
     /// <summary>
@@ -5,6 +7,21 @@ namespace IceEngine
     /// </summary>
     public class Inventory
     {
+        public event Action<int> onMoneyAmountChange;
+
         public int Money { get; private set; }
+
+        /// <summary>
+        /// Spends money; what is spent counts towards the achievements' MoneyUsed.
+        /// </summary>
+        public void RemoveMoney(int amount)
+        {
+            Money -= amount;
+            AchievementManager.Instance.MoneyUsed += amount;
+            if (onMoneyAmountChange != null)
+            {
+                onMoneyAmountChange(Money);
+            }
+        }
     }
 }

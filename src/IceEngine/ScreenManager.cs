@@ -1,3 +1,4 @@
+using NorvaDex;
 using UnityEngine;
 using UnityEngine.EventSystems;
 
@@ -29,5 +30,17 @@ namespace IceEngine
         }
 
         public EventSystem EventSystem => GetComponent<EventSystem>();
+
+        /// <summary>
+        /// Shows the popup prefab of that name from Resources, with its title, text and extra
+        /// line translated.
+        /// </summary>
+        public PopupScreen PushPopup(string name, string title = "", string text = "", string extra = "")
+        {
+            var popup = Instantiate(Resources.Load<GameObject>(name)).GetComponent<PopupScreen>();
+            popup.transform.SetParent(transform, false);
+            popup.SetTexts(title, text, extra);
+            return popup;
+        }
     }
 }

@@ -1,0 +1,5 @@
+public enum ChatMessageType
+{
+    Player,
+    Announcement
+}

@@ -1,0 +1,49 @@
+using System;
+using System.Security.Cryptography;
+using System.Text;
+using UnityEngine;
+
+/// <summary>
+/// Extension methods the game uses on engine types and strings.
+/// </summary>
+public static class Extensions
+{
+    /// <summary>
+    /// The first T on root or below it, inactive objects included.
+    /// </summary>
+    public static T GetComponentFromChildrenRecursive<T>(this Transform root)
+    {
+        T component = root.GetComponent<T>();
+        if (component != null)
+        {
+            return component;
+        }
+        for (int i = 0; i < root.childCount; i++)
+        {
+            component = root.GetChild(i).GetComponentFromChildrenRecursive<T>();
+            if (component != null)
+            {
+                return component;
+            }
+        }
+        return default(T);
+    }
+
+    /// <summary>
+    /// "RRGGBB" or "RRGGBBAA", with or without a leading '#'.
+    /// </summary>
+    public static Color HexToColor(this string hex)
+    {
+        hex = hex.TrimStart('#');
+        byte[] bytes = Convert.FromHexString(hex.Length == 6 ? hex + "FF" : hex);
+        return new Color(bytes[0] / 255f, bytes[1] / 255f, bytes[2] / 255f, bytes[3] / 255f);
+    }
+
+    /// <summary>
+    /// SHA-256 of the UTF-8 text, as lower-case hex.
+    /// </summary>
+    public static string ToHash(this string text)
+    {
+        return Convert.ToHexString(SHA256.HashData(Encoding.UTF8.GetBytes(text))).ToLowerInvariant();
+    }
+}
