@@ -2,6 +2,8 @@ using System;
 using System.Security.Cryptography;
 using System.Text;
 using UnityEngine;
+using UnityEngine.UI;
+using VRTK;
 
 /// <summary>
 /// Extension methods the game uses on engine types and strings.
@@ -27,6 +29,22 @@ public static class Extensions
             }
         }
         return default(T);
+    }
+
+    public static void LoadSpriteFromResources(this Image image, string resourcePath)
+    {
+        image.sprite = Resources.Load<Sprite>(resourcePath);
+    }
+
+    /// <summary>
+    /// Lets the VR pointers reach the screen's canvases, or not.
+    /// </summary>
+    public static void SetVRTKRaycaster(this Component screen, bool enabled)
+    {
+        foreach (VRTK_UICanvas canvas in screen.GetComponentsInChildren<VRTK_UICanvas>())
+        {
+            canvas.enabled = enabled;
+        }
     }
 
     /// <summary>

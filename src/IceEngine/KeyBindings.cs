@@ -1,3 +1,5 @@
+using UnityEngine;
+
 namespace IceEngine
 {
     /// <summary>
@@ -19,8 +21,16 @@ namespace IceEngine
             }
         }
 
+        /// <summary>
+        /// Escape is the back button of the top screen.
+        /// </summary>
         public void Update()
         {
+            GameScreen screen = ScreenManager.Instance.PeekScene();
+            if (Input.GetKeyDown(KeyCode.Escape) && screen)
+            {
+                screen.OnBackButton();
+            }
         }
     }
 }

@@ -1,15 +1,16 @@
 using UnityEngine;
+using UnityEngine.Networking;
 
 namespace IceEngine
 {
     /// <summary>
-    /// Tracks whether an online lobby has been opened.
+    /// Tells whether an online lobby has been opened by hosting.
     /// </summary>
     public class LobbyManager : MonoBehaviour
     {
         public static LobbyManager Instance { get; private set; }
 
-        public bool Initiated { get; set; }
+        public bool Initiated => NetworkServer.active;
 
         void Awake()
         {

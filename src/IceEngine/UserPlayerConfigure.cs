@@ -19,6 +19,11 @@ namespace IceEngine
             }
         }
 
+        /// <summary>
+        /// The player's name, shown to other players online.
+        /// </summary>
+        public static string UserName = "Player";
+
         public Inventory UserInventory { get; } = new Inventory();
     }
 }

@@ -51,6 +51,7 @@ namespace UnityEngine.Networking
             connection.peer = new NetworkConnection { address = "localhost", open = true, peer = connection };
             NetworkServer.AddConnection(connection.peer);
             all.Add(this);
+            isConnected = true;
         }
 
         public bool Send(short msgType, MessageBase msg) { return isConnected && connection.Send(msgType, msg); }
@@ -108,6 +109,7 @@ namespace UnityEngine.Networking
                 b.netId = new NetworkInstanceId(id);
                 b.isClient = true;
                 b.isLocalPlayer = owner;
+                b.connectionToServer = connection;
             }
             foreach (NetworkBehaviour b in behaviours) b.OnDeserialize(netMsg.reader, true);
             if (owner)

@@ -118,6 +118,7 @@ namespace UnityEngine.Networking
                 b.isClient = host;
                 b.isLocalPlayer = owner.peer != null;
                 b.connectionToClient = owner;
+                b.connectionToServer = host ? conns[0].peer : null;
             }
             spawned[id] = (go, owner);
             foreach (NetworkConnection conn in conns)

@@ -175,6 +175,7 @@ namespace UnityEngine.Networking
         public bool isLocalPlayer { get; internal set; }
         public NetworkInstanceId netId { get; internal set; }
         public NetworkConnection connectionToClient { get; internal set; }
+        public NetworkConnection connectionToServer { get; internal set; }
 
         public void SetDirtyBit(uint dirtyBit) { dirtyBits |= dirtyBit; }
 
