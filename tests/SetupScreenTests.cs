@@ -13,7 +13,7 @@ public class SetupScreenTests
     /// <summary>
     /// The setup scene's objects as the scene holds them, with the start button bound to OnStart.
     /// </summary>
-    public static void RegisterScreens()
+    internal static void RegisterScreens()
     {
         GameObject mapButton = Host.Prefab("MapButton", go =>
         {
@@ -37,7 +37,7 @@ public class SetupScreenTests
         Resources.Add("Levels/Maps/Level_Forest_Lake", new Sprite());
     }
 
-    public static SingleGameSetupScene OpenSetup(bool online)
+    internal static SingleGameSetupScene OpenSetup(bool online)
     {
         Host.Boot();
         RegisterScreens();
