@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.Networking;
 
@@ -9,9 +10,11 @@ using UnityEngine.Networking;
 public class MyNetworkManager : NetworkManager
 {
     public const string LOBBY_SCENE = "OnlineLobby";
+    const short BATTLE_AREAS_MSG = 218;
 
     public PlayerManager playerManager = new PlayerManager();
     public HostData host;
+    public BattleArea battleArea;
 
     public event Action<CompetitionSetupMessage> onCompetitionSetup;
     public event Action<OnlinePlayerManager> onPlayerJoined;
@@ -92,6 +95,7 @@ public class MyNetworkManager : NetworkManager
         NetworkServer.RegisterHandler(MessageID.PlayerPrefab, Server_PlayerPrefab);
         NetworkServer.RegisterHandler(MessageID.JoinedLobby, Server_JoinedLobby);
         NetworkServer.RegisterHandler(MessageID.CheckRoundStarted, Server_CheckRoundStarted);
+        NetworkServer.RegisterHandler(BATTLE_AREAS_MSG, Server_BattleAreas);
     }
 
     public override void OnStartClient(NetworkClient client)
@@ -100,6 +104,7 @@ public class MyNetworkManager : NetworkManager
         client.RegisterHandler(MessageID.LobbyReady, Client_LobbyReady);
         client.RegisterHandler(MessageID.Chat, Client_Chat);
         client.RegisterHandler(MessageID.RequestStartGame, Client_RequestStartGame);
+        client.RegisterHandler(BATTLE_AREAS_MSG, Client_BattleAreas);
     }
 
     void SetRules()
@@ -210,5 +215,32 @@ public class MyNetworkManager : NetworkManager
         playerManager.battleMode = msg.battleMode;
         LoadingScene.Load();
         ScreenManager.Instance.ReplaceScene(msg.level);
+    }
+
+    /// <summary>
+    /// A client asks the server for the storm's areas; the answer goes to the client's BattleArea.
+    /// </summary>
+    public void RequestBattleAreas()
+    {
+        client.Send(BATTLE_AREAS_MSG, new NetworkSystem.EmptyMessage());
+    }
+
+    void Server_BattleAreas(NetworkMessage netMsg)
+    {
+        List<BattleAreaPosition> areas = battleArea.fishingAreas;
+        NetworkServer.SendToClient(netMsg.conn.connectionId, BATTLE_AREAS_MSG, new BattleAreaMessage
+        {
+            areas_center = areas.ConvertAll(area => area.transform.position).ToArray(),
+            areas_radius = areas.ConvertAll(area => area.radius).ToArray(),
+            currentState = (byte)battleArea.state,
+            currentAreaIndex = battleArea.currentAreaIndex,
+            currentMoveTime = battleArea.moveTimer
+        });
+    }
+
+    void Client_BattleAreas(NetworkMessage netMsg)
+    {
+        var msg = netMsg.ReadMessage<BattleAreaMessage>();
+        battleArea.SetAreas(msg.currentAreaIndex, (BattleArea.StormState)msg.currentState, msg.currentMoveTime, msg.areas_center, msg.areas_radius);
     }
 }

@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 
 namespace IceEngine
 {
@@ -10,6 +11,19 @@ namespace IceEngine
         public event Action<int> onMoneyAmountChange;
 
         public int Money { get; private set; }
+
+        /// <summary>
+        /// The id of the equipped item of each item type.
+        /// </summary>
+        public readonly Dictionary<int, int> equipped = new Dictionary<int, int>();
+
+        /// <summary>
+        /// Equips the item in place of the one of its type.
+        /// </summary>
+        public void EquipItem(int itemId)
+        {
+            equipped[ItemManager.Instance.GetItem(itemId).type] = itemId;
+        }
 
         /// <summary>
         /// Spends money; what is spent counts towards the achievements' MoneyUsed.

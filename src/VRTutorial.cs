@@ -1,0 +1,34 @@
+using System.Collections;
+using UnityEngine;
+using UnityEngine.UI;
+
+/// <summary>
+/// The hint panel by the VR controller: shows a text for a while.
+/// </summary>
+public class VRTutorial : MonoBehaviour
+{
+    public GameObject panel;
+    public Text text;
+
+    public static VRTutorial Instance { get; private set; }
+
+    void Awake()
+    {
+        Instance = this;
+    }
+
+    public void Show(string message, float time, float delay)
+    {
+        StopAllCoroutines();
+        StartCoroutine(Showing(message, time, delay));
+    }
+
+    IEnumerator Showing(string message, float time, float delay)
+    {
+        yield return new WaitForSeconds(delay);
+        text.text = message;
+        panel.SetActive(true);
+        yield return new WaitForSeconds(time);
+        panel.SetActive(false);
+    }
+}
