@@ -1,3 +1,5 @@
+using UnityEngine;
+
 /// <summary>
 /// Formats values for display.
 /// </summary>
@@ -9,5 +11,29 @@ public static class Formatter
     public static string Money(int money)
     {
         return money.ToString();
+    }
+
+    /// <summary>
+    /// Degrees Celsius, or Fahrenheit when the settings say so.
+    /// </summary>
+    public static string Temperature(short celsius)
+    {
+        if (Configure.Instance.TemperatureInFahrenheit)
+        {
+            return Mathf.RoundToInt(celsius * 1.8f + 32f) + " °F";
+        }
+        return celsius + " °C";
+    }
+
+    /// <summary>
+    /// Meters, or feet when the settings say so.
+    /// </summary>
+    public static string Distance(short meters)
+    {
+        if (Configure.Instance.DistanceInFeet)
+        {
+            return Mathf.RoundToInt(meters * 3.28084f) + " ft";
+        }
+        return meters + " m";
     }
 }

@@ -8,6 +8,8 @@ public static class MessageID
     public const short LobbyReady = 102;
     public const short Chat = 103;
     public const short PlayerPrefab = 104;
+    public const short CompetitionSyncTime = 105;
+    public const short CompetitionSyncState = 106;
     public const short CheckRoundStarted = 203;
     public const short JoinedLobby = 212;
 }

@@ -19,6 +19,7 @@ public class Player : NetworkBehaviour
 
     public float runSpeed = 5f;
     public Transform hatHolder;
+    public string playerName;
 
     public Action<Player, PlayerState> onReachedDestination;
     public event Action<Player, PlayerState> onExitFishing;

@@ -14,8 +14,12 @@ namespace IceEngine
 
         static MyNetworkManager Manager => (MyNetworkManager)NetworkManager.singleton;
 
+        /// <summary>
+        /// The player's object lives on from the lobby into the level.
+        /// </summary>
         void Start()
         {
+            DontDestroyOnLoad(gameObject);
             Manager.PlayerJoined(this);
         }
 

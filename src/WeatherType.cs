@@ -1,0 +1,8 @@
+public enum WeatherType
+{
+    Sunny,
+    HalfCloudy,
+    Cloudy,
+    Snowing,
+    HeavySnow
+}
