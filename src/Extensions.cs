@@ -48,6 +48,22 @@ public static class Extensions
     }
 
     /// <summary>
+    /// Moves the object to the position in time seconds, after delay seconds.
+    /// </summary>
+    public static void MoveTo(this GameObject target, Vector3 position, float time, float delay)
+    {
+        iTween.MoveTo(target, iTween.Hash("position", position, "time", time, "delay", delay));
+    }
+
+    /// <summary>
+    /// Moves the object by the amount in time seconds, after delay seconds.
+    /// </summary>
+    public static void MoveAdd(this GameObject target, Vector3 amount, float time, float delay)
+    {
+        iTween.MoveAdd(target, iTween.Hash("amount", amount, "time", time, "delay", delay));
+    }
+
+    /// <summary>
     /// "RRGGBB" or "RRGGBBAA", with or without a leading '#'.
     /// </summary>
     public static Color HexToColor(this string hex)

@@ -43,6 +43,10 @@ public class Player : NetworkBehaviour
     public PlayerState CurrentState => myState;
     public PlayerFishingLogic FishingLogic => fishingLogic;
     public bool inFishingState => myState == PlayerState.Fishing;
+    /// <summary>
+    /// Whether the player is inside the fishing hut.
+    /// </summary>
+    public bool IsInHut { get; set; }
     protected DrillHole MyHole { get; set; }
 
     void Awake()

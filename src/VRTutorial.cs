@@ -10,6 +10,11 @@ public class VRTutorial : MonoBehaviour
     public GameObject panel;
     public Text text;
 
+    /// <summary>
+    /// The VR controller that carries the panel.
+    /// </summary>
+    public VRControllerFishingRight controller;
+
     public static VRTutorial Instance { get; private set; }
 
     void Awake()
@@ -21,6 +26,24 @@ public class VRTutorial : MonoBehaviour
     {
         StopAllCoroutines();
         StartCoroutine(Showing(message, time, delay));
+    }
+
+    /// <summary>
+    /// Shows the text at once until it is hidden.
+    /// </summary>
+    public void Show(string message)
+    {
+        StopAllCoroutines();
+        text.text = message;
+        panel.SetActive(true);
+    }
+
+    /// <summary>
+    /// Hides the text shown after the seconds.
+    /// </summary>
+    public void SetHideTime(float seconds)
+    {
+        Show(text.text, seconds, 0f);
     }
 
     IEnumerator Showing(string message, float time, float delay)

@@ -24,13 +24,17 @@ namespace NorvaDex
             SetText(this.extra, extra);
         }
 
+        /// <summary>
+        /// The popup leaves its screen before the listeners hear the answer.
+        /// </summary>
         public void Close(bool ok)
         {
+            transform.SetParent(null);
+            Destroy(gameObject);
             if (OnClose != null)
             {
                 OnClose(ok);
             }
-            Destroy(gameObject);
         }
 
         static void SetText(Text label, string key)

@@ -1,0 +1,8 @@
+using UnityEngine;
+
+/// <summary>
+/// The shop's window with the details of one item.
+/// </summary>
+public class ShopItemDetailWindow : MonoBehaviour
+{
+}
