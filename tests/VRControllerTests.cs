@@ -256,7 +256,10 @@ public class VRControllerTests
         Assert.True(canvas.activeSelf);
         icons.infoButton.onClick.Invoke();
         Assert.False(canvas.activeSelf);
-        Assert.Equal("Forest Lake", scene.GetComponentInChildren<PopupMapInfo>().mapName.text);
+        PopupMapInfo details = scene.GetComponentInChildren<PopupMapInfo>();
+        Assert.Equal("Forest Lake", details.mapName.text);
+        details.Close(true);
+        Assert.True(canvas.activeSelf);
     }
 
     /// <summary>
