@@ -43,12 +43,16 @@ public static class Program
         return item;
     }
 
-    static void Prefab(string path, Action<GameObject> build)
+    /// <summary>
+    /// Registers a prefab built under an inactive root, so its components wake only in copies.
+    /// </summary>
+    public static GameObject Prefab(string path, Action<GameObject> build)
     {
         var go = new GameObject(path.Substring(path.LastIndexOf('/') + 1));
         go.SetActive(false);
         build(go);
         Resources.Add(path, go);
         go.SetActive(true);
+        return go;
     }
 }

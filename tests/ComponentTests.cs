@@ -142,7 +142,7 @@ public class ComponentTests
         Host.NewEngine();
         var gradient = new Gradient();
         gradient.SetKeys(new[] { new GradientColorKey(Color.white, 0f), new GradientColorKey(new Color(0, 0, 0), 1f) }, new[] { new GradientAlphaKey(1f, 0f) });
-        Host.Prefab("Levels/MapData", go => go.AddComponent<MapData>().depthGradient = gradient);
+        Program.Prefab("Levels/MapData", go => go.AddComponent<MapData>().depthGradient = gradient);
 
         Color middle = MapData.DepthColor(0.5f);
 
@@ -194,7 +194,7 @@ public class ComponentTests
     public void BattleModeTutorialOpensTheHelpAtTheStormPages()
     {
         Host.NewEngine();
-        Host.Prefab("PopupHelp", go =>
+        Program.Prefab("PopupHelp", go =>
         {
             var help = go.AddComponent<PopupHelp>();
             help.pages = new[] { new GameObject("p0"), new GameObject("p1"), new GameObject("p2") };

@@ -19,7 +19,7 @@ public class CustomizationTests
     static CharacterSetup Boot()
     {
         Host.NewEngine();
-        Host.Prefab("CharacterSetup", go =>
+        Program.Prefab("CharacterSetup", go =>
         {
             var setup = go.AddComponent<CharacterSetup>();
             setup.colors = new[] { Item<CustomizationColor>("FF0000", 0), Item<CustomizationColor>("00FF00", 0), Item<CustomizationColor>("0000FF", 30) };

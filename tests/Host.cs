@@ -67,19 +67,6 @@ static class Host
         return new GameObject("Game").AddComponent<Game>();
     }
 
-    /// <summary>
-    /// Registers a prefab built under an inactive root, so its components wake only in copies.
-    /// </summary>
-    public static GameObject Prefab(string path, Action<GameObject> build)
-    {
-        var go = new GameObject(path);
-        go.SetActive(false);
-        build(go);
-        Resources.Add(path, go);
-        go.SetActive(true);
-        return go;
-    }
-
     public static T Child<T>(GameObject parent, string name = "child") where T : Component
     {
         var go = new GameObject(name);

@@ -143,7 +143,7 @@ public class LevelTests
         foreach (var (x, z) in Areas) Place(areas, "area", x, z);
         Storm(level).SetActive(true);
         GameObject hud = Place(root, "hud", 0, 0);
-        var map = Host.Wire(hud.AddComponent<MiniMap>(), ("enemyMarkerPrefab", Host.Prefab("EnemyMarker", go => go.AddComponent<RectTransform>())));
+        var map = Host.Wire(hud.AddComponent<MiniMap>(), ("enemyMarkerPrefab", Program.Prefab("EnemyMarker", go => go.AddComponent<RectTransform>())));
         Host.Wire(map.mapRect.gameObject.AddComponent<LoadLevelMap>());
         map.maskRect.sizeDelta = new Vector2(200, 200);
         map.stormAreaWarning.material = new Material();
@@ -162,8 +162,8 @@ public class LevelTests
         Place(go, "end", 50, 50).AddComponent<BattleAreaPosition>().radius = 10;
         Place(go, "end", 30, 40).AddComponent<BattleAreaPosition>().radius = 10;
         Host.Wire(go.AddComponent<BattleArea>(), ("level", level), ("stormPostFXMaterial", new Material()), ("skyboxBlockerMaterial", new Material()),
-            ("visualizerPrefab", Host.Prefab("StormWall", wall => Place(wall, "skyboxBlocker", 0, 0))),
-            ("timerPrefab", Host.Prefab("StormTimer", timer => Host.Wire(timer.AddComponent<BattleModeTimerUI>()))),
+            ("visualizerPrefab", Program.Prefab("StormWall", wall => Place(wall, "skyboxBlocker", 0, 0))),
+            ("timerPrefab", Program.Prefab("StormTimer", timer => Host.Wire(timer.AddComponent<BattleModeTimerUI>()))),
             ("preShrinkWarning", new AudioClip { length = 5 }), ("ShrinkEnd", new AudioClip()));
         return go;
     }
@@ -178,7 +178,7 @@ public class LevelTests
 
     static void PlayerPrefab<T>(string path) where T : Player
     {
-        Host.Prefab(path, go =>
+        Program.Prefab(path, go =>
         {
             go.AddComponent<NavMeshAgent>();
             go.AddComponent<NavMeshObstacle>();

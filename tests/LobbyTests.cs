@@ -19,11 +19,11 @@ public class LobbyTests
     {
         SingleGameSetupScene setup = SetupScreenTests.OpenSetup(true);
         Configure.Instance.Dedicated = dedicated;
-        playerPrefab = Host.Prefab("Player", go => go.AddComponent<OnlinePlayerManager>());
+        playerPrefab = Program.Prefab("Player", go => go.AddComponent<OnlinePlayerManager>());
         var manager = (MyNetworkManager)NetworkManager.singleton;
         manager.networkPort = Host.FreePort();
         manager.playerPrefab = playerPrefab;
-        GameObject label = Host.Prefab("PlayerLabel", go => Host.Wire(go.AddComponent<LobbyPlayerLabel>()));
+        GameObject label = Program.Prefab("PlayerLabel", go => Host.Wire(go.AddComponent<LobbyPlayerLabel>()));
         SceneManager.AddScene(MyNetworkManager.LOBBY_SCENE, () =>
         {
             var lobby = new GameObject("lobby");

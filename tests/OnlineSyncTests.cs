@@ -16,7 +16,7 @@ public class OnlineSyncTests
     {
         Host.Boot();
         Configure.Instance.IsOnline = true;
-        GameObject player = Host.Prefab("Player", go =>
+        GameObject player = Program.Prefab("Player", go =>
         {
             go.AddComponent<OnlinePlayerManager>();
             go.AddComponent<OnlineGameManager>();
@@ -128,7 +128,7 @@ public class OnlineSyncTests
         var canvas = new GameObject("names");
         canvas.SetActive(false);
         var names = canvas.AddComponent<PlayerNamesCanvas>();
-        names.textPrefab = Host.Prefab("Name", go => go.AddComponent<RectTransform>().gameObject.AddComponent<Text>());
+        names.textPrefab = Program.Prefab("Name", go => go.AddComponent<RectTransform>().gameObject.AddComponent<Text>());
         canvas.SetActive(true);
         GameObject remote = Object.Instantiate(Resources.Load<GameObject>(Configure.CHAR_PREFABS_PATH));
         remote.GetComponent<Player>().playerName = "Ann";

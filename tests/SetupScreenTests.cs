@@ -15,7 +15,7 @@ public class SetupScreenTests
     /// </summary>
     internal static void RegisterScreens()
     {
-        GameObject mapButton = Host.Prefab("MapButton", go =>
+        GameObject mapButton = Program.Prefab("MapButton", go =>
         {
             go.AddComponent<Button>();
             Host.Wire(go.AddComponent<ListItemButton>());
@@ -30,9 +30,9 @@ public class SetupScreenTests
         });
         SceneManager.AddScene("Level_Forest_Lake", () => new GameObject("level").AddComponent<Camera>());
         SceneManager.AddScene("MainMenuScene", () => new GameObject("main menu").AddComponent<AudioListener>());
-        Host.Prefab("LoadingScene", go => go.AddComponent<LoadingScene>());
-        Host.Prefab("PopUpMapInfo", go => Host.Wire(go.AddComponent<PopupMapInfo>()));
-        Host.Prefab("PopupOkCancel", go => Host.Wire(go.AddComponent<PopupOkCancel>()));
+        Program.Prefab("LoadingScene", go => go.AddComponent<LoadingScene>());
+        Program.Prefab("PopUpMapInfo", go => Host.Wire(go.AddComponent<PopupMapInfo>()));
+        Program.Prefab("PopupOkCancel", go => Host.Wire(go.AddComponent<PopupOkCancel>()));
         Resources.Add("Levels/Backgrounds/Level_Forest_Lake", new Sprite());
         Resources.Add("Levels/Maps/Level_Forest_Lake", new Sprite());
     }

@@ -32,7 +32,7 @@ public class VRControllerTests
         go.SetActive(false);
         foreach (string kind in new[] { "vive", "touch", "microsoft" })
         {
-            values = values.Append(("UIObjectPrefab_" + kind, Host.Prefab(kind, ui => Host.Child<TextMesh>(Host.Wire(ui.AddComponent<ControllerUIObjects>()).trigger)))).ToArray();
+            values = values.Append(("UIObjectPrefab_" + kind, Program.Prefab(kind, ui => Host.Child<TextMesh>(Host.Wire(ui.AddComponent<ControllerUIObjects>()).trigger)))).ToArray();
         }
         T hand = Host.Wire(go.AddComponent<T>(), values);
         go.SetActive(true);
@@ -49,8 +49,8 @@ public class VRControllerTests
         LevelTests.Level(CompetitionType.Total_Weight, false, 1);
         Headset(headset);
         LevelTests.Run(0.2f);
-        Host.Prefab("PopUpMapInfo", go => Host.Wire(go.AddComponent<PopupMapInfo>()));
-        GameObject canvas = Host.Prefab("MapCanvas", go =>
+        Program.Prefab("PopUpMapInfo", go => Host.Wire(go.AddComponent<PopupMapInfo>()));
+        GameObject canvas = Program.Prefab("MapCanvas", go =>
         {
             go.AddComponent<Canvas>();
             RectTransform map = Host.Child<RectTransform>(go, "map");
@@ -64,7 +64,7 @@ public class VRControllerTests
         });
         FishingScene scene = Scene();
         scene.playerLogic.transform.position = new Vector3(30, 0, 40);
-        var right = Hand<VRControllerFishingRight>("right", ("scene", scene), ("tutorialCanvasPrefab", Host.Prefab("VRTutorial", go => go.AddComponent<VRTutorial>())));
+        var right = Hand<VRControllerFishingRight>("right", ("scene", scene), ("tutorialCanvasPrefab", Program.Prefab("VRTutorial", go => go.AddComponent<VRTutorial>())));
         right.transform.position = new Vector3(0.5f, 0, 0);
         right.gameObject.AddComponent<VRTK_SimplePointer>();
         Host.Child<FishHighlightPanel>(right.gameObject, "fish panel");
@@ -413,7 +413,7 @@ public class VRControllerTests
         var sky = new Material();
         Resources.Add("VR/VR_Sky", sky);
         new GameObject("level camera").AddComponent<SteamVR_Camera>();
-        Host.Prefab("VR/VR_Background", go =>
+        Program.Prefab("VR/VR_Background", go =>
         {
             go.AddComponent<VRControllerHolder>();
             var rig = new GameObject("rig");
