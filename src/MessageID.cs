@@ -10,6 +10,7 @@ public static class MessageID
     public const short PlayerPrefab = 104;
     public const short CompetitionSyncTime = 105;
     public const short CompetitionSyncState = 106;
+    public const short BattleAreas = 107;
     public const short CheckRoundStarted = 203;
     public const short JoinedLobby = 212;
 }

@@ -10,7 +10,6 @@ using UnityEngine.Networking;
 public class MyNetworkManager : NetworkManager
 {
     public const string LOBBY_SCENE = "OnlineLobby";
-    const short BATTLE_AREAS_MSG = 218;
 
     public PlayerManager playerManager = new PlayerManager();
     public HostData host;
@@ -95,7 +94,7 @@ public class MyNetworkManager : NetworkManager
         NetworkServer.RegisterHandler(MessageID.PlayerPrefab, Server_PlayerPrefab);
         NetworkServer.RegisterHandler(MessageID.JoinedLobby, Server_JoinedLobby);
         NetworkServer.RegisterHandler(MessageID.CheckRoundStarted, Server_CheckRoundStarted);
-        NetworkServer.RegisterHandler(BATTLE_AREAS_MSG, Server_BattleAreas);
+        NetworkServer.RegisterHandler(MessageID.BattleAreas, Server_BattleAreas);
     }
 
     public override void OnStartClient(NetworkClient client)
@@ -104,7 +103,7 @@ public class MyNetworkManager : NetworkManager
         client.RegisterHandler(MessageID.LobbyReady, Client_LobbyReady);
         client.RegisterHandler(MessageID.Chat, Client_Chat);
         client.RegisterHandler(MessageID.RequestStartGame, Client_RequestStartGame);
-        client.RegisterHandler(BATTLE_AREAS_MSG, Client_BattleAreas);
+        client.RegisterHandler(MessageID.BattleAreas, Client_BattleAreas);
     }
 
     void SetRules()
@@ -222,13 +221,13 @@ public class MyNetworkManager : NetworkManager
     /// </summary>
     public void RequestBattleAreas()
     {
-        client.Send(BATTLE_AREAS_MSG, new NetworkSystem.EmptyMessage());
+        client.Send(MessageID.BattleAreas, new NetworkSystem.EmptyMessage());
     }
 
     void Server_BattleAreas(NetworkMessage netMsg)
     {
         List<BattleAreaPosition> areas = battleArea.fishingAreas;
-        NetworkServer.SendToClient(netMsg.conn.connectionId, BATTLE_AREAS_MSG, new BattleAreaMessage
+        NetworkServer.SendToClient(netMsg.conn.connectionId, MessageID.BattleAreas, new BattleAreaMessage
         {
             areas_center = areas.ConvertAll(area => area.transform.position).ToArray(),
             areas_radius = areas.ConvertAll(area => area.radius).ToArray(),
