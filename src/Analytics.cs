@@ -1,3 +1,4 @@
+// Stand-in of the game's analytics service: events are written to the log, nothing is sent.
 using UnityEngine;
 
 /// <summary>

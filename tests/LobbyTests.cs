@@ -22,7 +22,7 @@ public class LobbyTests
         playerPrefab = Program.Prefab("Player", go => go.AddComponent<OnlinePlayerManager>());
         var manager = (MyNetworkManager)NetworkManager.singleton;
         manager.networkPort = Host.FreePort();
-        manager.playerPrefab = playerPrefab;
+        manager.playerPrefab = Resources.Load<GameObject>("MyNetworkManager").GetComponent<MyNetworkManager>().playerPrefab = playerPrefab;
         GameObject label = Program.Prefab("PlayerLabel", go => Host.Wire(go.AddComponent<LobbyPlayerLabel>()));
         SceneManager.AddScene(MyNetworkManager.LOBBY_SCENE, () =>
         {
@@ -32,17 +32,22 @@ public class LobbyTests
             lobby.SetActive(true);
         });
         ((InputField)Host.Field(setup, "serverNameInput")).text = "Lake party";
-        setup.ServerSettingsChanged("");
         setup.OnStart();
         Host.Frames(3);
         return (OnlineLobby)ScreenManager.Instance.PeekScene();
     }
 
+    /// <summary>
+    /// A second player boots the game and joins through the network manager that Game creates;
+    /// this process goes on seeing the host's side.
+    /// </summary>
     static MyNetworkManager JoinClient()
     {
-        var client = new GameObject("client").AddComponent<MyNetworkManager>();
-        client.networkPort = NetworkManager.singleton.networkPort;
-        client.playerPrefab = playerPrefab;
+        NetworkManager host = NetworkManager.singleton;
+        Host.StartGame();
+        var client = (MyNetworkManager)NetworkManager.singleton;
+        NetworkManager.singleton = host;
+        client.networkPort = host.networkPort;
         client.StartClient();
         Run(() => client.client.isConnected);
         return client;
@@ -115,6 +120,8 @@ public class LobbyTests
         Run(() => chat.Count == 7 && LevelScene.HasStarted && Object.FindObjectOfType<Camera>() != null);
         Assert.Equal("#STARTING_IN;1", chat[6]);
         Assert.Equal("Level_Forest_Lake", Configure.Instance.ActiveLevel);
+        Assert.Equal(2, Object.FindObjectsOfType<Game>().Length);
+        Assert.True(manager && client && SoundManager.Instance.GetComponent<AudioSource>().isPlaying);
         LevelScene.HasStarted = false;
         client.StopClient();
         manager.StopHost();
@@ -124,6 +131,7 @@ public class LobbyTests
     public void DedicatedServerCountsDownFiveMinutes()
     {
         OnlineLobby lobby = HostLobby(true);
+        var manager = (MyNetworkManager)NetworkManager.singleton;
         MyNetworkManager client = JoinClient();
         var chat = new List<string>();
         client.onChatMessage += msg => chat.Add(msg.message);
@@ -132,7 +140,7 @@ public class LobbyTests
         Run(() => chat.Count == 1);
         Assert.Equal("4;#STARTING_IN_MINUTES", chat[0]);
         client.StopClient();
-        NetworkManager.singleton.StopHost();
+        manager.StopHost();
         Configure.Instance.Dedicated = false;
     }
 
@@ -146,6 +154,7 @@ public class LobbyTests
         Host.Frames(2);
         var setup = (SingleGameSetupScene)ScreenManager.Instance.PeekScene();
         Assert.False(lobby.gameObject.activeSelf);
+        Assert.True(((Button)Host.Field(setup, "btnStart")).interactable);
         Assert.Equal("Lake party", ((InputField)Host.Field(setup, "serverNameInput")).text);
         setup.OnBoutDaytimeChange(1);
         setup.OnStart();

@@ -11,7 +11,8 @@ public class SetupScreenTests
     public const string SetupScene = "Mobile_SingleGameSettings";
 
     /// <summary>
-    /// The setup scene's objects as the scene holds them, with the start button bound to OnStart.
+    /// The setup scene's objects as the scene holds them, with the start button bound to OnStart
+    /// and the server fields to ServerSettingsChanged.
     /// </summary>
     internal static void RegisterScreens()
     {
@@ -27,6 +28,8 @@ public class SetupScreenTests
             Host.Child<Toggle>(selector);
             Host.Child<Text>(selector);
             ((Button)Host.Field(screen, "btnStart")).onClick.AddListener(screen.OnStart);
+            foreach (string input in new[] { "serverNameInput", "maxPlayersInput", "passwordInput" })
+                ((InputField)Host.Field(screen, input)).onValueChanged.AddListener(screen.ServerSettingsChanged);
         });
         SceneManager.AddScene("Level_Forest_Lake", () => new GameObject("level").AddComponent<Camera>());
         SceneManager.AddScene("MainMenuScene", () => new GameObject("main menu").AddComponent<AudioListener>());
@@ -132,7 +135,6 @@ public class SetupScreenTests
         Assert.Equal("8", players.text);
 
         name.text = "abc";
-        screen.ServerSettingsChanged("");
         Assert.False(start.interactable);
         Assert.True(Get<GameObject>(screen, "serverNameError").activeSelf);
         start.OnPointerClick(null);
@@ -145,8 +147,7 @@ public class SetupScreenTests
         Assert.Equal("2", players.text);
         Assert.False(Get<Button>(screen, "lessPlayers").interactable);
         players.text = "x";
-        screen.ServerSettingsChanged("");
-        Assert.Equal("0", players.text);
+        Assert.Equal("2", players.text);
         Assert.False(start.interactable);
 
         Get<Toggle>(screen, "hasPassword").isOn = false;
@@ -154,7 +155,6 @@ public class SetupScreenTests
         Assert.False(Get<InputField>(screen, "passwordInput").interactable);
         name.text = "Lake party";
         players.text = "6";
-        screen.ServerSettingsChanged("");
         Assert.True(start.interactable);
         Assert.False(Get<GameObject>(screen, "serverNameError").activeSelf);
     }

@@ -4,7 +4,8 @@ using UnityEngine.Networking;
 namespace IceEngine
 {
     /// <summary>
-    /// Tells whether an online lobby has been opened by hosting.
+    /// Tells whether an online lobby has been opened by hosting. It lives on across scene loads,
+    /// and with it the object it is attached to.
     /// </summary>
     public class LobbyManager : MonoBehaviour
     {
@@ -15,6 +16,7 @@ namespace IceEngine
         void Awake()
         {
             Instance = this;
+            DontDestroyOnLoad(gameObject);
         }
     }
 }

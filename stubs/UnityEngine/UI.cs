@@ -44,14 +44,35 @@ namespace UnityEngine.UI
         }
     }
 
+    // Toggle and InputField fire onValueChanged when their value changes, as in Unity.
     public class Toggle : Selectable
     {
-        public bool isOn { get; set; }
+        [Serializable]
+        public class ToggleEvent : UnityEvent<bool> { }
+
+        bool value;
+        public ToggleEvent onValueChanged { get; set; } = new ToggleEvent();
+
+        public bool isOn
+        {
+            get => value;
+            set { if (this.value != value) onValueChanged.Invoke(this.value = value); }
+        }
     }
 
     public class InputField : Selectable
     {
-        public string text { get; set; } = "";
+        [Serializable]
+        public class OnChangeEvent : UnityEvent<string> { }
+
+        string value = "";
+        public OnChangeEvent onValueChanged { get; set; } = new OnChangeEvent();
+
+        public string text
+        {
+            get => value;
+            set { if (this.value != value) onValueChanged.Invoke(this.value = value); }
+        }
     }
 
     public class LayoutElement : Behaviour { }
