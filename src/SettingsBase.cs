@@ -1,4 +1,5 @@
 using System;
+using IceEngine;
 using UnityEngine;
 
 /// <summary>
@@ -7,4 +8,16 @@ using UnityEngine;
 public class SettingsBase : MonoBehaviour
 {
     public static Action onSettingsSaved;
+
+    /// <summary>
+    /// Saves the settings and the character into the save file, then tells the listeners.
+    /// </summary>
+    public void Save()
+    {
+        DataManager.Instance.Save();
+        if (onSettingsSaved != null)
+        {
+            onSettingsSaved();
+        }
+    }
 }

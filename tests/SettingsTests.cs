@@ -22,10 +22,10 @@ public class SettingsTests
     }
 
     [Fact]
-    public void SaveThenLoadRoundTripsTheSettings()
+    public void SavingOnTheSettingsScreenKeepsSettingsAndItemsForTheNextStart()
     {
-        Host.NewEngine();
-        var saved = new Configure();
+        Host.Boot();
+        Configure saved = Configure.Instance;
         saved.Language = "fi";
         saved.MusicVolume = 0.7f;
         saved.FishFights = false;
@@ -35,10 +35,19 @@ public class SettingsTests
         saved.RotateMinimapSetting = false;
         saved.RodTutorialSeen = 3;
         saved.ManualDrilling = false;
-        saved.Save(Storage());
+        CharacterSetup.Instance.AcquireHat("RedHat");
+        int refreshed = 0;
+        System.Action refresh = () => refreshed++;
+        SettingsBase.onSettingsSaved += refresh;
+        new GameObject("settings").AddComponent<SettingsBase>().Save();
+        SettingsBase.onSettingsSaved -= refresh;
+        Assert.Equal(1, refreshed);
 
-        var loaded = new Configure();
-        loaded.Load(Storage());
+        string data = Application.persistentDataPath;
+        Host.NewEngine();
+        Application.persistentDataPath = data;
+        Host.StartGame();
+        Configure loaded = Configure.Instance;
 
         Assert.Equal("fi", loaded.Language);
         Assert.Equal(0.7f, loaded.MusicVolume);
@@ -49,6 +58,8 @@ public class SettingsTests
         Assert.False(loaded.RotateMinimapSetting);
         Assert.Equal(3, loaded.RodTutorialSeen);
         Assert.Equal(0, PlayerPrefs.GetInt("ManualDrilling", 1));
+        Assert.True(CharacterSetup.Instance.OwnHat("RedHat"));
+        Host.Boot();
     }
 
     [Fact]

@@ -4,7 +4,7 @@ using UnityEngine;
 namespace IceEngine
 {
     /// <summary>
-    /// Opens the save file and hands it to the parts of the game that load from it.
+    /// Opens the save file and hands it to the parts of the game that load from it and save into it.
     /// </summary>
     public class DataManager
     {
@@ -24,11 +24,20 @@ namespace IceEngine
             }
         }
 
+        BinaryStorage Storage => new BinaryStorage(Path.Combine(Application.persistentDataPath, SAVE_FILE));
+
         public void Load()
         {
-            var storage = new BinaryStorage(Path.Combine(Application.persistentDataPath, SAVE_FILE));
+            BinaryStorage storage = Storage;
             Configure.Instance.Load(storage);
             CharacterSetup.Instance.Load(storage);
+        }
+
+        public void Save()
+        {
+            BinaryStorage storage = Storage;
+            Configure.Instance.Save(storage);
+            CharacterSetup.Instance.Save(storage);
         }
     }
 }
