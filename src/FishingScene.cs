@@ -2,9 +2,11 @@ using System;
 using UnityEngine;
 
 /// <summary>
-/// The screen at the player's ice hole: the camera, the water, the line, the depth meter, the rod
-/// and the jig controls. The line follows the player's rod: it moves down and rests in the water
-/// until the rod is pulled up, then comes up to the camera.
+/// The screen at the user's ice hole, over the level while the user's player fishes: the camera,
+/// the water, the line, the depth meter, the rod and the jig controls. The line follows the
+/// player's rod: it moves down and rests in the water until the rod is pulled up, then comes up to
+/// the camera, with the fish that bit hanging on it. Closing the screen ends the player's fishing,
+/// and the player leaving its hole closes the screen.
 /// </summary>
 public class FishingScene : GameScreen
 {
@@ -15,7 +17,6 @@ public class FishingScene : GameScreen
 
     public Camera sceneCamera;
     public GameObject water;
-    public UserPlayerFishingLogic playerLogic;
     public AudioSource audioSource;
     public Ripples ripples;
     public DepthMeter depthMeter;
@@ -24,6 +25,9 @@ public class FishingScene : GameScreen
     public LineControllerBase lineController;
 
     bool lureResting;
+    Player player;
+
+    public UserPlayerFishingLogic playerLogic { get; private set; }
 
     /// <summary>
     /// The caught fish hanging on the line, until it is taken off or let go.
@@ -38,6 +42,13 @@ public class FishingScene : GameScreen
     public bool IsBusy { get; private set; }
 
     public bool InDrillAnimation => Configure.Instance.CurrentLevel.LocalPlayer.CurrentState == Player.PlayerState.Drilling;
+
+    void Awake()
+    {
+        player = Configure.Instance.CurrentLevel.LocalPlayer;
+        playerLogic = (UserPlayerFishingLogic)player.FishingLogic;
+        player.onExitFishing += OnExitFishing;
+    }
 
     public override void Start()
     {
@@ -54,6 +65,17 @@ public class FishingScene : GameScreen
     void OnDisable()
     {
         rodStateChanged -= RodStateChanged;
+    }
+
+    void OnDestroy()
+    {
+        player.onExitFishing -= OnExitFishing;
+        player.ExitFishing();
+    }
+
+    void OnExitFishing(Player player, Player.PlayerState state)
+    {
+        ExitScene();
     }
 
     public override void Update()
@@ -73,16 +95,34 @@ public class FishingScene : GameScreen
         }
     }
 
+    void LateUpdate()
+    {
+        if (HasFishHanging)
+        {
+            // The fish hangs from the lure.
+            HangingFish.transform.position = lineController.Lure.position;
+        }
+    }
+
     void RodStateChanged(PlayerFishingLogic.RodState state)
     {
-        if (state != PlayerFishingLogic.RodState.Up || HasFishHanging)
+        if (state != PlayerFishingLogic.RodState.Up)
         {
             return;
         }
-        // The lure is wound in from its depth, then shown before the camera.
         lureResting = false;
+        float reelTime = rodMovement.Depth / rodMovement.MetersPerSecond;
+        if (playerLogic.Bite != 0)
+        {
+            // The fish that bit is wound in from the depth and hangs on the line.
+            HangingFish = Instantiate(Resources.Load<GameObject>(playerLogic.Bite.ToString()));
+            HangingFish.transform.SetParent(transform, false);
+            lineController.PullUp(HangingFish, false, reelTime, UnityEngine.Random.Range(100f, 2000f));
+            return;
+        }
+        // The lure is wound in from its depth, then shown before the camera.
         IsBusy = true;
-        lineController.PullUp(null, false, rodMovement.Depth / rodMovement.MetersPerSecond, 0f);
+        lineController.PullUp(null, false, reelTime, 0f);
     }
 
     public void MoveDepthIndicator(float delta)

@@ -5,10 +5,10 @@ using UnityEngine;
 using UnityEngine.Networking;
 
 /// <summary>
-/// The root component of a fishing level. It holds the level's parts, creates the players and
-/// runs the competition.
+/// The root component of a fishing level, the screen under the fishing scene. It holds the level's
+/// parts, creates the players and runs the competition.
 /// </summary>
-public class LevelScene : MonoBehaviour
+public class LevelScene : GameScreen
 {
     public enum CompetitionState { Waiting, Started, Finished }
 
@@ -53,7 +53,13 @@ public class LevelScene : MonoBehaviour
         battleArea = GetComponentInChildren<BattleArea>();
     }
 
-    IEnumerator Start()
+    public override void Start()
+    {
+        base.Start();
+        StartCoroutine(StartCompetition());
+    }
+
+    IEnumerator StartCompetition()
     {
         LocalPlayer = CreatePlayer<UserPlayer>(USER_PLAYER_PREFAB);
         var players = new List<Player> { LocalPlayer };
@@ -90,8 +96,9 @@ public class LevelScene : MonoBehaviour
         return go.GetComponent<T>();
     }
 
-    void Update()
+    public override void Update()
     {
+        base.Update();
         if (competitionState != CompetitionState.Started) { return; }
 
         Game.CurrentCompetition.timeLeft -= Time.deltaTime;

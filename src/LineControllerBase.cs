@@ -27,6 +27,7 @@ public abstract class LineControllerBase : MonoBehaviour
     protected Vector3 lineEndVisualOffset;
 
     public Vector3 HoleCenter => holeCenter;
+    public Transform Lure => lineEndVisual.transform;
 
     public virtual void Initialize(FishingScene scene)
     {

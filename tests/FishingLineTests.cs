@@ -1,27 +1,34 @@
 using IceEngine;
 using UnityEngine;
+using UnityEngine.SceneManagement;
 using Xunit;
 
 public class FishingLineTests
 {
     /// <summary>
-    /// The fishing screen as its scene holds it, started: the hole at the origin (rim 1.5 wide, 1
-    /// high), the water 0.5 under it, the rod tip at (0, 5, -1), the lure resting 5 down, the
-    /// camera at (0, 2, -5) looking along z, and the VR rod's line.
+    /// The fishing screen as its scene holds it, opened over a level where the user has drilled:
+    /// the hole at the origin (rim 1.5 wide, 1 high), the water 0.5 under it, the rod tip at (0, 5,
+    /// -1), the lure resting 5 down, the camera at (0, 2, -5) looking along z, and the VR rod's line.
     /// </summary>
-    internal static FishingScene Scene()
+    internal static FishingScene Scene(int ais = 0)
     {
-        var root = new GameObject("fishing");
-        root.SetActive(false);
-        GameObject end = Place(root, "lineEnd", new Vector3(0, -5, 0));
-        var line = Host.Wire(root.AddComponent<LineControllerVR>(), ("lineStart", Place(root, "lineStart", new Vector3(0, 5, -1))), ("lineEnd", end),
-            ("lineEndVisual", Place(end, "lineEndVisual", end.transform.position)), ("iceRimHeight", 1f), ("iceRimRadius", 1.5f));
-        var scene = Host.Wire(root.AddComponent<FishingScene>(), ("lineController", line));
-        scene.water.transform.position = new Vector3(0, -0.5f, 0);
-        scene.sceneCamera.transform.position = new Vector3(0, 2, -5);
-        root.SetActive(true);
-        Host.Frames(1);
-        return scene;
+        LevelScene level = LevelTests.Level(CompetitionType.Total_Weight, false, ais);
+        SceneManager.AddScene("FishingScene", () =>
+        {
+            var root = new GameObject("fishing");
+            root.SetActive(false);
+            GameObject end = Place(root, "lineEnd", new Vector3(0, -5, 0));
+            var line = Host.Wire(root.AddComponent<LineControllerVR>(), ("lineStart", Place(root, "lineStart", new Vector3(0, 5, -1))), ("lineEnd", end),
+                ("lineEndVisual", Place(end, "lineEndVisual", end.transform.position)), ("iceRimHeight", 1f), ("iceRimRadius", 1.5f));
+            var scene = Host.Wire(root.AddComponent<FishingScene>(), ("lineController", line));
+            scene.water.transform.position = new Vector3(0, -0.5f, 0);
+            scene.sceneCamera.transform.position = new Vector3(0, 2, -5);
+            root.SetActive(true);
+        });
+        LevelTests.Run(0.2f);
+        level.LocalPlayer.Drill();
+        Assert.True(LevelTests.Run(9, () => ScreenManager.Instance.PeekScene() is FishingScene));
+        return (FishingScene)ScreenManager.Instance.PeekScene();
     }
 
     static GameObject Place(GameObject parent, string name, Vector3 position)
@@ -45,7 +52,6 @@ public class FishingLineTests
     [Fact]
     public void LineStartsUpIsDrawnEachFrameAndEachUpdateMovesThePointsOfItsStage()
     {
-        Host.NewEngine();
         var line = (FishingLineController)Scene().lineController;
         Host.Frames(1);
         var renderer = (LineRenderer)Host.Field(line, "lineRenderer");
@@ -108,7 +114,6 @@ public class FishingLineTests
     [Fact]
     public void PutDownTakesTheLureIntoTheHoleAndDownUntilTheSceneRestsIt()
     {
-        Host.NewEngine();
         FishingScene scene = Scene();
         var line = (LineControllerVR)scene.lineController;
         Transform start = Point(line, "lineStart"), middle = Point(line, "lineMiddle"), end = Point(line, "lineEnd");
@@ -127,12 +132,15 @@ public class FishingLineTests
         // At rest the scene keeps the lure at its depth under the line on the water.
         Assert.Equal(-5f, end.position.y, 4);
         Assert.Equal(-0.5f, middle.position.y, 5);
+        // The storm forcing the player out closes the screen.
+        Configure.Instance.CurrentLevel.LocalPlayer.FishingLogic.ForceStopFishing();
+        Host.Frames(1);
+        Assert.True(scene == null);
     }
 
     [Fact]
     public void PullingUpTheRodWindsTheLureInAndShowsItBeforeTheCamera()
     {
-        Host.NewEngine();
         FishingScene scene = Scene();
         scene.JigControls.PutDown();
         scene.playerLogic.equippedJigType = 2;
@@ -150,27 +158,10 @@ public class FishingLineTests
         var line = (FishingLineController)scene.lineController;
         Near(line.jigZoomPos + Vector3.up * 0.3f, Point(line, "lineEnd").position);
         Assert.True(scene.JigControls.gameObject.activeSelf);
-    }
-
-    [Fact]
-    public void AFishHangsByItsWeightAndQuittingLeavesTheScene()
-    {
-        Host.NewEngine();
-        GameScreen level = new GameObject("level").AddComponent<GameScreen>();
-        Host.Frames(1);
-        FishingScene scene = Scene();
-        LineControllerBase line = scene.lineController;
-        var fish = new GameObject("pike");
-        fish.transform.localScale = new Vector3(1, 2, 1);
-        scene.JigControls.PutDown();
-
-        line.PullUp(fish, false, 0.5f, 500);
-        LevelTests.Run(2.1f);
-
-        Near(new Vector3(0, 16, 0), Point(line, "lineEnd").position);
-        Assert.False(scene.JigControls.gameObject.activeSelf);
+        // Quitting winds the line off the screen and leaves it for the level; the player stops fishing.
         line.PullUp(null, true, 0, 0);
         LevelTests.Run(1.6f);
-        Assert.True(scene == null && level.gameObject.activeSelf);
+        Player user = Configure.Instance.CurrentLevel.LocalPlayer;
+        Assert.True(scene == null && user.CurrentState == Player.PlayerState.Idle && ScreenManager.Instance.PeekScene() is LevelScene);
     }
 }

@@ -113,6 +113,8 @@ public class LevelTests
         Configure.Instance.IsOnline = online;
         Configure.Instance.BattleMode = battle;
         Configure.Instance.RotateMinimapSetting = false;
+        Configure.Instance.ActiveLevel = "Level_Forest_Lake";
+        Resources.Add("Levels/Maps/Level_Forest_Lake", new Sprite());
         CompetitionSetup.Instance.competitionType = type;
         CompetitionSetup.Instance.competitionTime = 300;
         Game.CurrentCompetition = new Competition("Level_Forest_Lake", CompetitionSetup.TimeOfDay.Morning, type, CompetitionSetup.Season.Winter, 5);

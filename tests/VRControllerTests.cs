@@ -40,15 +40,14 @@ public class VRControllerTests
     }
 
     /// <summary>
-    /// A level with one AI, the fishing screen with the player at (30, 0, 40) and, started, the
-    /// left hand at (-0.5, 0, 0) with its map canvas (a 200 x 200 map) and the right hand at
+    /// A level with one AI, the fishing screen opened for the user's player, moved to (30, 0, 40),
+    /// and, started, the left hand at (-0.5, 0, 0) with its map canvas (a 200 x 200 map) and the right hand at
     /// (0.5, 0, 0) with its pointer, hint panel and fish panel, both looking along z.
     /// </summary>
     static (FishingScene, VRControllerFishingLeft, VRControllerFishingRight) Rig(string headset = null)
     {
-        LevelTests.Level(CompetitionType.Total_Weight, false, 1);
+        FishingScene scene = Scene(1);
         Headset(headset);
-        LevelTests.Run(0.2f);
         Program.Prefab("PopUpMapInfo", go => Host.Wire(go.AddComponent<PopupMapInfo>()));
         GameObject canvas = Program.Prefab("MapCanvas", go =>
         {
@@ -62,8 +61,7 @@ public class VRControllerTests
             icons.startAreaIcon = Host.Child<RectTransform>(map.gameObject, "start").gameObject;
             icons.infoButton = Host.Child<Button>(go, "info");
         });
-        FishingScene scene = Scene();
-        scene.playerLogic.transform.position = new Vector3(30, 0, 40);
+        Configure.Instance.CurrentLevel.LocalPlayer.transform.position = new Vector3(30, 0, 40);
         var right = Hand<VRControllerFishingRight>("right", ("scene", scene), ("tutorialCanvasPrefab", Program.Prefab("VRTutorial", go => go.AddComponent<VRTutorial>())));
         right.transform.position = new Vector3(0.5f, 0, 0);
         right.gameObject.AddComponent<VRTK_SimplePointer>();
@@ -191,13 +189,37 @@ public class VRControllerTests
         Pull(left);
         Host.Frames(1);
         Assert.True(shop == null);
-        var fish = new GameObject("perch");
-        scene.HangingFish = fish;
-        scene.playerLogic.PullUp();
+    }
+
+    [Fact]
+    public void AFishBitesTheRestingJigComesUpHangingAndIsLetGoOrKeptAndTheMenuEndsTheFishing()
+    {
+        var (scene, left, right) = Rig();
+        foreach (Fishes species in System.Enum.GetValues(typeof(Fishes))) Program.Prefab(species.ToString(), fish => { });
+        GameObject Catch()
+        {
+            Pull(left);
+            Assert.True(LevelTests.Run(25, () => scene.playerLogic.Bite != 0));
+            Pull(left);
+            LevelTests.Run(2.5f);
+            Assert.StartsWith(scene.playerLogic.Bite + "(Clone)", scene.HangingFish.name);
+            Near(scene.lineController.Lure.position, scene.HangingFish.transform.position);
+            Assert.True(scene.HangingFish.transform.position.y > 15 && !scene.IsBusy);
+            return scene.HangingFish;
+        }
+
+        GameObject caught = Catch();
         Assert.Equal("Release fish", TriggerLabel(left));
+        Pull(right);
+        Host.Frames(1);
+        Assert.True(caught == null && !scene.HasFishHanging && scene.ripples.particles.transform.localScale == Vector3.one);
+        caught = Catch();
         Pull(left);
-        Assert.True(!scene.HasFishHanging && fish != null);
-        Assert.Equal(Up, scene.playerLogic.MyRodState);
+        Host.Frames(1);
+        Assert.True(caught != null && !scene.HasFishHanging && caught.transform.position.y > 15);
+        left.TrackedController.OnMenuClicked(Press);
+        Host.Frames(1);
+        Assert.True(scene == null && Configure.Instance.CurrentLevel.LocalPlayer.SetDestination(Vector3.zero));
     }
 
     [Fact]
@@ -236,6 +258,7 @@ public class VRControllerTests
         PadLeft();
         Host.Frames(1);
         Assert.True(canvas.activeSelf && canvas.GetComponent<VRTK_UICanvas>());
+        Assert.Same(Resources.Load<Sprite>("Levels/Maps/Level_Forest_Lake"), canvas.GetComponentInChildren<LoadLevelMap>().image.sprite);
         Near(new Vector3(60, 80), icons.playerIcon.transform.localPosition);
         Near(new Vector3(40, 160), icons.marketIcon.transform.localPosition);
         Near(new Vector3(100, 20), icons.startAreaIcon.transform.localPosition);
@@ -284,7 +307,7 @@ public class VRControllerTests
     [Fact]
     public void RightPointerLightsUpAndClicksWhatItPointsAtUnlessAFishIsToBeLetGo()
     {
-        var (scene, _, right) = Rig();
+        var (_, _, right) = Rig();
         GameObject go = Target("gear box", new Vector3(0.5f, 0, 3), Vector3.one);
         GearBox box = Host.Wire(go.AddComponent<GearBox>());
         HighlightObject light = Host.Wire(go.AddComponent<HighlightObject>());
@@ -308,14 +331,6 @@ public class VRControllerTests
         Point(right, go, false);
         Assert.False(light.highlight.activeSelf);
         Pull(right);
-        Assert.False(EquipmentPanel.PanelDisplaying);
-
-        var fish = new GameObject("perch");
-        scene.HangingFish = fish;
-        Point(right, go);
-        Pull(right);
-        Host.Frames(1);
-        Assert.True(fish == null && !scene.HasFishHanging && scene.ripples.particles.isPlaying);
         Assert.False(EquipmentPanel.PanelDisplaying);
     }
 

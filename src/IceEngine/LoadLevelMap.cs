@@ -10,9 +10,12 @@ namespace IceEngine
     {
         public Image image;
 
+        /// <summary>
+        /// An empty id means the current level.
+        /// </summary>
         public void LoadMapImage(string levelId)
         {
-            image.sprite = Resources.Load<Sprite>("Levels/Maps/" + levelId);
+            image.sprite = Resources.Load<Sprite>("Levels/Maps/" + (string.IsNullOrEmpty(levelId) ? Configure.Instance.ActiveLevel : levelId));
         }
     }
 }
