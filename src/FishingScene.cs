@@ -73,7 +73,7 @@ public class FishingScene : GameScreen
         player.ExitFishing();
     }
 
-    void OnExitFishing(Player player, Player.PlayerState state)
+    void OnExitFishing(Player fisher, Player.PlayerState state)
     {
         ExitScene();
     }

@@ -1,4 +1,3 @@
-using IceEngine;
 using UnityEngine;
 
 /// <summary>
