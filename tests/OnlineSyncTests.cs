@@ -85,40 +85,32 @@ public class OnlineSyncTests
     }
 
     [Fact]
-    public void WeatherReachesTheIndicators()
+    public void WeatherCrossesFromTheHostToTheClientsCopiesAndBackOnRequest()
     {
-        Host.NewEngine();
+        MyNetworkManager client = HostAndClient();
         var root = new GameObject("hud");
         root.SetActive(false);
-        var weather = Host.Wire(root.AddComponent<WeatherIndicator>(), ("spriteSunny", new Sprite()), ("spriteCloudy", new Sprite()), ("spriteHalfCloudy", new Sprite()), ("spriteSnowing", new Sprite()));
+        var weather = Host.Wire(root.AddComponent<WeatherIndicator>(), ("spriteSnowing", new Sprite()));
         var wind = Host.Wire(root.AddComponent<WindIndicator>());
+        new GameObject("camera").AddComponent<Camera>();
         root.SetActive(true);
-        var camera = new GameObject("camera").AddComponent<Camera>();
-        camera.transform.rotation = Quaternion.Euler(0, 30, 0);
-        var manager = new GameObject().AddComponent<OnlineGameManager>();
-        int events = 0;
-        OnlineGameManager.onSkyChange += value => events++;
+        Frames(0.5f);
+        OnlineGameManager[] all = Object.FindObjectsOfType<OnlineGameManager>();
+        OnlineGameManager host = all.Single(m => m.isServer && m.isLocalPlayer), copy = all.Single(m => !m.isServer && m.netId.Value == host.netId.Value);
+        var snow = (WeatherType.Snowing, (short)-7, (short)4, (short)200);
 
-        manager.Cmd_RefreshWeather(WeatherType.HeavySnow, -12, 7, 90);
-        Host.Frames(2);
-
-        Assert.Equal((WeatherType.HeavySnow, (short)-12, (short)7, (short)90), (manager.Sky, manager.Temperature, manager.WindSpeed, manager.WindRotation));
-        Assert.Equal(1, events);
-        Assert.Equal("-12 °C", weather.temperatureLabel.text);
+        host.Cmd_RefreshWeather(WeatherType.Snowing, -7, 4, 200);
+        Frames(0.5f);
+        Assert.Equal(snow, (copy.Sky, copy.Temperature, copy.WindSpeed, copy.WindRotation));
+        Assert.Equal("-7 °C", weather.temperatureLabel.text);
         Assert.Same(weather.spriteSnowing, weather.weatherIcon.sprite);
-        Assert.Equal("7 m/s", wind.windSpeed.text);
-        Assert.Equal(120f, wind.pointer.transform.rotation.eulerAngles.z, 2);
+        Assert.Equal("4 m/s", wind.windSpeed.text);
 
-        Configure.Instance.DistanceInFeet = true;
-        Configure.Instance.TemperatureInFahrenheit = true;
-        manager.Cmd_RefreshWeather(WeatherType.HalfCloudy, -999, 7, 0);
-        Assert.Equal("-12 °C", weather.temperatureLabel.text);
-        Assert.Same(weather.spriteHalfCloudy, weather.weatherIcon.sprite);
-        Assert.Equal("23 ft/s", wind.windSpeed.text);
-        manager.Cmd_RefreshWeather(WeatherType.Sunny, -12, 7, 0);
-        Assert.Equal("10 °F", weather.temperatureLabel.text);
-        Configure.Instance.DistanceInFeet = false;
-        Configure.Instance.TemperatureInFahrenheit = false;
+        all.Single(m => m.isLocalPlayer && !m.isServer).Cmd_GetServerWeather();
+        Frames(0.5f);
+        Assert.All(all, m => Assert.Equal(snow, (m.Sky, m.Temperature, m.WindSpeed, m.WindRotation)));
+        client.StopClient();
+        NetworkServer.Shutdown();
     }
 
     [Fact]

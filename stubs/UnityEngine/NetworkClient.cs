@@ -18,6 +18,10 @@ namespace UnityEngine.Networking
             handlers[NetworkServer.SpawnMsg] = Spawn;
             handlers[NetworkServer.StateMsg] = ReadState;
             handlers[NetworkServer.DestroyMsg] = Unspawn;
+            handlers[NetworkServer.RpcMsg] = netMsg =>
+            {
+                if (objects.TryGetValue(netMsg.reader.ReadPackedUInt32(), out GameObject go) && go != null) NetworkBehaviour.Run(go, netMsg.reader);
+            };
         }
 
         public NetworkConnection connection { get; private set; }

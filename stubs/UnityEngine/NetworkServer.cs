@@ -11,7 +11,7 @@ namespace UnityEngine.Networking
 {
     public static class NetworkServer
     {
-        internal const short ConnectMsg = -1, DisconnectMsg = -2, AddPlayerMsg = -3, SpawnMsg = -4, StateMsg = -5, DestroyMsg = -6;
+        internal const short ConnectMsg = -1, DisconnectMsg = -2, AddPlayerMsg = -3, SpawnMsg = -4, StateMsg = -5, DestroyMsg = -6, CommandMsg = -7, RpcMsg = -8;
         static readonly List<NetworkConnection> conns = new List<NetworkConnection>();
         static readonly ConcurrentQueue<NetworkConnection> accepted = new ConcurrentQueue<NetworkConnection>();
         static readonly Dictionary<short, NetworkMessageDelegate> handlers = new Dictionary<short, NetworkMessageDelegate>();
@@ -39,6 +39,10 @@ namespace UnityEngine.Networking
             new Thread(() => Accept(current)) { IsBackground = true }.Start();
             lastConnectionId = 0;
             lastNetId = 0;
+            handlers[CommandMsg] = netMsg =>
+            {
+                if (spawned.TryGetValue(netMsg.reader.ReadPackedUInt32(), out var player) && player.go != null) NetworkBehaviour.Run(player.go, netMsg.reader);
+            };
             active = true;
             return true;
         }
@@ -122,7 +126,7 @@ namespace UnityEngine.Networking
             }
             spawned[id] = (go, owner);
             foreach (NetworkConnection conn in conns)
-                if (conn.peer == null) conn.Send(SpawnMsg, SpawnData(id, go, conn == owner));
+                if (conn.peer == null && conn.announced) conn.Send(SpawnMsg, SpawnData(id, go, conn == owner));
             if (owner.peer != null)
                 foreach (NetworkBehaviour b in behaviours) b.OnStartLocalPlayer();
         }
@@ -136,7 +140,7 @@ namespace UnityEngine.Networking
             return writer.ToArray();
         }
 
-        static void SendToRemotes(short msgType, byte[] data)
+        internal static void SendToRemotes(short msgType, byte[] data)
         {
             foreach (NetworkConnection conn in conns) if (conn.peer == null) conn.Send(msgType, data);
         }

@@ -4,6 +4,7 @@ using System.Buffers.Binary;
 using System.Collections.Concurrent;
 using System.IO;
 using System.Net.Sockets;
+using System.Reflection;
 using System.Text;
 
 namespace UnityEngine.Networking
@@ -182,6 +183,60 @@ namespace UnityEngine.Networking
         public virtual void OnStartLocalPlayer() { }
         public virtual bool OnSerialize(NetworkWriter writer, bool initialState) { return false; }
         public virtual void OnDeserialize(NetworkReader reader, bool initialState) { }
+
+        // The weaver (stubs/Weaver) starts every [Command] and [ClientRpc] method with
+        // "if (NetworkBehaviour.SendCommand/SendRpc(this, name, arguments)) return;".
+        static (NetworkBehaviour target, string method) received;
+
+        // A Command runs on the server; called on a client it is sent to the server's copy of the object.
+        public static bool SendCommand(NetworkBehaviour target, string method, object[] args)
+        {
+            if (target.isServer) return false;
+            if (target.connectionToServer == null) Debug.LogError("Command " + method + " called with no client running");
+            else target.connectionToServer.Send(NetworkServer.CommandMsg, Call(target, method, args));
+            return true;
+        }
+
+        // A ClientRpc called on the server is sent to each remote client's copy and runs on the host's own.
+        public static bool SendRpc(NetworkBehaviour target, string method, object[] args)
+        {
+            if (received == (target, method))
+            {
+                received = default;
+                return false;
+            }
+            if (!target.isServer)
+            {
+                Debug.LogError("ClientRpc " + method + " called on a client");
+                return true;
+            }
+            NetworkServer.SendToRemotes(NetworkServer.RpcMsg, Call(target, method, args));
+            return !target.isClient;
+        }
+
+        static byte[] Call(NetworkBehaviour target, string method, object[] args)
+        {
+            var writer = new NetworkWriter();
+            writer.WritePackedUInt32(target.netId.Value);
+            writer.WritePackedUInt32((uint)Array.IndexOf(target.GetComponents<NetworkBehaviour>(), target));
+            writer.Write(method);
+            foreach (object arg in args)
+            {
+                if (arg is short value) writer.Write(value);
+                else writer.Write(Convert.ToInt32(arg));
+            }
+            return writer.ToArray();
+        }
+
+        // Runs a call that Call wrote (after its netId) on the receiver's copy of the object.
+        internal static void Run(GameObject go, NetworkReader reader)
+        {
+            NetworkBehaviour target = go.GetComponents<NetworkBehaviour>()[reader.ReadPackedUInt32()];
+            MethodInfo method = target.GetType().GetMethod(reader.ReadString(), BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic);
+            object[] args = Array.ConvertAll(method.GetParameters(), p => p.ParameterType == typeof(short) ? reader.ReadInt16() : Enum.ToObject(p.ParameterType, reader.ReadInt32()));
+            received = (target, method.Name);
+            method.Invoke(target, args);
+        }
     }
 }
 
