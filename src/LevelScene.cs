@@ -96,6 +96,16 @@ public class LevelScene : GameScreen
         return go.GetComponent<T>();
     }
 
+    /// <summary>
+    /// Online, the character of another machine's player, named after it.
+    /// </summary>
+    public Player CreateOnlinePlayer(string playerName)
+    {
+        Player player = CreatePlayer<Player>(USER_PLAYER_PREFAB);
+        player.playerName = playerName;
+        return player;
+    }
+
     public override void Update()
     {
         base.Update();

@@ -36,9 +36,6 @@ public class Player : NetworkBehaviour
     protected float destinationDistance;
     protected float waterDepth;
 
-    Vector3 syncedPosition;
-    PlayerState syncedState;
-
     public Inventory Inventory { get; private set; }
     public PlayerState CurrentState => myState;
     public PlayerFishingLogic FishingLogic => fishingLogic;
@@ -90,13 +87,6 @@ public class Player : NetworkBehaviour
         if (navigation.enabled)
         {
             navigation.speed = myState == PlayerState.Running ? runSpeed : 0f;
-        }
-
-        if (isServer && (myTransform.position != syncedPosition || myState != syncedState))
-        {
-            syncedPosition = myTransform.position;
-            syncedState = myState;
-            SetDirtyBit(1u);
         }
     }
 
@@ -200,18 +190,5 @@ public class Player : NetworkBehaviour
     public void SetNavigationMask(int areaMask)
     {
         navigation.areaMask = areaMask;
-    }
-
-    public override bool OnSerialize(NetworkWriter writer, bool forceAll)
-    {
-        writer.Write(myTransform.position);
-        writer.Write((byte)myState);
-        return true;
-    }
-
-    public override void OnDeserialize(NetworkReader reader, bool initialState)
-    {
-        transform.position = reader.ReadVector3();
-        myState = (PlayerState)reader.ReadByte();
     }
 }

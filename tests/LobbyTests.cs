@@ -41,7 +41,7 @@ public class LobbyTests
     /// A second player boots the game and joins through the network manager that Game creates;
     /// this process goes on seeing the host's side.
     /// </summary>
-    static MyNetworkManager JoinClient()
+    internal static MyNetworkManager JoinClient()
     {
         NetworkManager host = NetworkManager.singleton;
         Host.StartGame();

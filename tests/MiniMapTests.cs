@@ -15,7 +15,7 @@ public class MiniMapTests
         LevelScene level = LevelTests.Level(CompetitionType.Total_Weight, true, 2);
         StandIn.Tick(0.1f);
         Player[] ais = level.Players.Skip(1).ToArray();
-        LevelTests.Run(30, () => ais.All(ai => ai.CurrentState is Player.PlayerState.Drilling or Player.PlayerState.Fishing));
+        LevelTests.Run(30, () => ais.All(ai => ai.CurrentState is Player.PlayerState.Drilling or Player.PlayerState.Fishing) && level.battleArea.state != BattleArea.StormState.Beginning);
         StandIn.Tick(0.1f);
         MiniMap map = MiniMap.Instance;
         Material storm = map.stormAreaWarning.material;

@@ -114,34 +114,46 @@ public class OnlineSyncTests
     }
 
     [Fact]
-    public void NameLabelsFollowJoinedPlayersOnScreenAndGoWhenTheyLeave()
+    public void AnotherMachinesPlayerAppearsNamedFollowsItsOwnerAndGoesWhenItLeaves()
     {
         LevelScene level = LevelTests.Level(CompetitionType.Total_Weight, false, 0, true);
+        NetworkManager.singleton.playerPrefab = Resources.Load<GameObject>("MyNetworkManager").GetComponent<MyNetworkManager>().playerPrefab
+            = Program.Prefab("Player", go => go.AddComponent<OnlinePlayerManager>());
         var canvas = new GameObject("names");
         canvas.SetActive(false);
         var names = canvas.AddComponent<PlayerNamesCanvas>();
         names.textPrefab = Program.Prefab("Name", go => go.AddComponent<RectTransform>().gameObject.AddComponent<Text>());
         canvas.SetActive(true);
-        GameObject remote = Object.Instantiate(Resources.Load<GameObject>(Configure.CHAR_PREFABS_PATH));
-        remote.GetComponent<Player>().playerName = "Ann";
-        remote.transform.position = new Vector3(0, 0, 60);
-        Host.Frames(3);
-
+        MyNetworkManager client = LobbyTests.JoinClient();
+        Configure.Instance.RotateMinimapSetting = false;
+        Assert.True(LevelTests.Run(3, () => level.Players.Length == 2));
+        Player other = level.Players[1];
         Text label = canvas.GetComponentInChildren<Text>();
-        Assert.Equal("Ann", label.text);
+        Assert.Equal(UserPlayerConfigure.UserName, other.playerName);
+        Assert.Equal(other.playerName, label.text);
+
+        // In this process the client's user player is the level's own.
+        Player Moved(float z)
+        {
+            level.LocalPlayer.transform.position = new Vector3(0, 0, z);
+            LevelTests.Run(3, () => other.transform.position.z == z);
+            StandIn.Tick(0.1f);
+            return other;
+        }
+        Assert.Equal(60, Moved(60).transform.position.z);
         Vector2 onScreen = label.rectTransform.anchoredPosition;
         Assert.InRange(onScreen.x, 0f, Screen.width);
         Assert.InRange(onScreen.y, Screen.height / 2f, Screen.height);
-
-        remote.transform.position = new Vector3(0, 0, 200);
-        Host.Frames(1);
+        var map = level.GetComponentInChildren<MiniMap>();
+        Assert.Equal(0.6f * map.mapRect.rect.height, ((RectTransform[])Host.Field(map, "enemyMarkers"))[0].localPosition.y, 3);
+        Moved(200);
         Assert.Equal(99999f, label.rectTransform.anchoredPosition.y);
-        remote.transform.position = new Vector3(0, 0, -60);
-        Host.Frames(1);
+        Moved(-60);
         Assert.Equal(99999f, label.rectTransform.anchoredPosition.y);
 
-        Object.Destroy(remote);
-        Host.Frames(1);
+        client.StopClient();
+        Assert.True(LevelTests.Run(3, () => level.Players.Length == 1));
+        Assert.True(other == null);
         Assert.Null(canvas.GetComponentInChildren<Text>());
         NetworkServer.Shutdown();
     }

@@ -4,13 +4,16 @@ using UnityEngine.Networking;
 namespace IceEngine
 {
     /// <summary>
-    /// An online player's object: its name and lobby ready state, kept by the server and sent to
-    /// every client.
+    /// An online player's object: its name, lobby ready state and where its character stands in
+    /// the level, kept by the server and sent to every client.
     /// </summary>
     public class OnlinePlayerManager : NetworkBehaviour
     {
         public string Name { get; set; }
         public bool LobbyReady { get; set; }
+
+        Vector3 position;
+        Player character;
 
         static MyNetworkManager Manager => (MyNetworkManager)NetworkManager.singleton;
 
@@ -26,6 +29,47 @@ namespace IceEngine
         void OnDestroy()
         {
             Manager.PlayerLeft(this);
+            if (character && !isLocalPlayer)
+            {
+                Destroy(character.gameObject);
+            }
+        }
+
+        /// <summary>
+        /// In the level, the owner's machine sends where the user's player stands; this side's
+        /// other players get a character, named after them, that stands there.
+        /// </summary>
+        void Update()
+        {
+            LevelScene level = Configure.Instance.CurrentLevel;
+            if (!level || !level.LocalPlayer)
+            {
+                return;
+            }
+            if (isLocalPlayer)
+            {
+                Vector3 at = level.LocalPlayer.transform.position;
+                if (at != position)
+                {
+                    position = at;
+                    Cmd_SetPosition(at);
+                }
+            }
+            else if (isServer == NetworkServer.active && !string.IsNullOrEmpty(Name))
+            {
+                if (!character)
+                {
+                    character = level.CreateOnlinePlayer(Name);
+                }
+                character.transform.position = position;
+            }
+        }
+
+        [Command]
+        void Cmd_SetPosition(Vector3 position)
+        {
+            this.position = position;
+            SetDirtyBit(1);
         }
 
         public override void OnStartLocalPlayer()
@@ -50,6 +94,7 @@ namespace IceEngine
         {
             writer.Write(Name);
             writer.Write(LobbyReady);
+            writer.Write(position);
             return true;
         }
 
@@ -57,6 +102,7 @@ namespace IceEngine
         {
             Name = reader.ReadString();
             LobbyReady = reader.ReadBoolean();
+            position = reader.ReadVector3();
         }
     }
 }

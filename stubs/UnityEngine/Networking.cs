@@ -223,6 +223,7 @@ namespace UnityEngine.Networking
             foreach (object arg in args)
             {
                 if (arg is short value) writer.Write(value);
+                else if (arg is Vector3 vector) writer.Write(vector);
                 else writer.Write(Convert.ToInt32(arg));
             }
             return writer.ToArray();
@@ -233,7 +234,8 @@ namespace UnityEngine.Networking
         {
             NetworkBehaviour target = go.GetComponents<NetworkBehaviour>()[reader.ReadPackedUInt32()];
             MethodInfo method = target.GetType().GetMethod(reader.ReadString(), BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic);
-            object[] args = Array.ConvertAll(method.GetParameters(), p => p.ParameterType == typeof(short) ? reader.ReadInt16() : Enum.ToObject(p.ParameterType, reader.ReadInt32()));
+            object[] args = Array.ConvertAll(method.GetParameters(), p => p.ParameterType == typeof(short) ? reader.ReadInt16()
+                : p.ParameterType == typeof(Vector3) ? reader.ReadVector3() : Enum.ToObject(p.ParameterType, reader.ReadInt32()));
             received = (target, method.Name);
             method.Invoke(target, args);
         }
