@@ -53,7 +53,7 @@ public class LobbyTests
         return client;
     }
 
-    static void Run(System.Func<bool> until)
+    internal static void Run(System.Func<bool> until)
     {
         for (int i = 0; i < 300 && !until(); i++)
         {

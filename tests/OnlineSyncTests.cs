@@ -126,7 +126,7 @@ public class OnlineSyncTests
         canvas.SetActive(true);
         MyNetworkManager client = LobbyTests.JoinClient();
         Configure.Instance.RotateMinimapSetting = false;
-        Assert.True(LevelTests.Run(3, () => level.Players.Length == 2));
+        LobbyTests.Run(() => level.Players.Length == 2);
         Player other = level.Players[1];
         Text label = canvas.GetComponentInChildren<Text>();
         Assert.Equal(UserPlayerConfigure.UserName, other.playerName);
@@ -136,8 +136,7 @@ public class OnlineSyncTests
         Player Moved(float z)
         {
             level.LocalPlayer.transform.position = new Vector3(0, 0, z);
-            LevelTests.Run(3, () => other.transform.position.z == z);
-            StandIn.Tick(0.1f);
+            LobbyTests.Run(() => other.transform.position.z == z);
             return other;
         }
         Assert.Equal(60, Moved(60).transform.position.z);
@@ -152,7 +151,8 @@ public class OnlineSyncTests
         Assert.Equal(99999f, label.rectTransform.anchoredPosition.y);
 
         client.StopClient();
-        Assert.True(LevelTests.Run(3, () => level.Players.Length == 1));
+        LobbyTests.Run(() => level.Players.Length == 1);
+        Assert.Single(level.Players);
         Assert.True(other == null);
         Assert.Null(canvas.GetComponentInChildren<Text>());
         NetworkServer.Shutdown();
