@@ -90,9 +90,9 @@ public class OnlineSyncTests
         MyNetworkManager client = HostAndClient();
         var root = new GameObject("hud");
         root.SetActive(false);
-        var weather = Host.Wire(root.AddComponent<WeatherIndicator>(), ("spriteSnowing", new Sprite()));
+        var weather = Host.Wire(root.AddComponent<WeatherIndicator>(), ("spriteSnowing", new Sprite()), ("spriteHalfCloudy", new Sprite()));
         var wind = Host.Wire(root.AddComponent<WindIndicator>());
-        new GameObject("camera").AddComponent<Camera>();
+        new GameObject("camera").AddComponent<Camera>().transform.rotation = Quaternion.Euler(0, 30, 0);
         root.SetActive(true);
         Frames(0.5f);
         OnlineGameManager[] all = Object.FindObjectsOfType<OnlineGameManager>();
@@ -105,10 +105,22 @@ public class OnlineSyncTests
         Assert.Equal("-7 °C", weather.temperatureLabel.text);
         Assert.Same(weather.spriteSnowing, weather.weatherIcon.sprite);
         Assert.Equal("4 m/s", wind.windSpeed.text);
+        Assert.Equal(230f, wind.pointer.transform.rotation.eulerAngles.z, 2);
 
         all.Single(m => m.isLocalPlayer && !m.isServer).Cmd_GetServerWeather();
         Frames(0.5f);
         Assert.All(all, m => Assert.Equal(snow, (m.Sky, m.Temperature, m.WindSpeed, m.WindRotation)));
+
+        // An unknown temperature keeps the last one; feet and Fahrenheit as the settings say.
+        Configure.Instance.DistanceInFeet = Configure.Instance.TemperatureInFahrenheit = true;
+        host.Cmd_RefreshWeather(WeatherType.HalfCloudy, -999, 7, 0);
+        Frames(0.2f);
+        Assert.Equal(("-7 °C", "23 ft/s"), (weather.temperatureLabel.text, wind.windSpeed.text));
+        Assert.Same(weather.spriteHalfCloudy, weather.weatherIcon.sprite);
+        host.Cmd_RefreshWeather(WeatherType.Sunny, -12, 7, 0);
+        Frames(0.2f);
+        Assert.Equal("10 °F", weather.temperatureLabel.text);
+        Configure.Instance.DistanceInFeet = Configure.Instance.TemperatureInFahrenheit = false;
         client.StopClient();
         NetworkServer.Shutdown();
     }

@@ -210,9 +210,13 @@ public class VRControllerTests
 
         GameObject caught = Catch();
         Assert.Equal("Release fish", TriggerLabel(left));
+        // With a fish to let go, the right trigger lets it go instead of clicking what it points at.
+        GearBox box = Host.Wire(Target("gear box", new Vector3(0.5f, 0, 3), Vector3.one).AddComponent<GearBox>());
+        Point(right, box.gameObject);
         Pull(right);
         Host.Frames(1);
         Assert.True(caught == null && !scene.HasFishHanging && scene.ripples.particles.transform.localScale == Vector3.one);
+        Assert.Null(((Animator)Host.Field(box, "animator")).currentState);
         caught = Catch();
         Pull(left);
         Host.Frames(1);
@@ -305,7 +309,7 @@ public class VRControllerTests
     }
 
     [Fact]
-    public void RightPointerLightsUpAndClicksWhatItPointsAtUnlessAFishIsToBeLetGo()
+    public void RightPointerLightsUpAndClicksWhatItPointsAt()
     {
         var (_, _, right) = Rig();
         GameObject go = Target("gear box", new Vector3(0.5f, 0, 3), Vector3.one);
