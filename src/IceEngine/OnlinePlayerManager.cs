@@ -29,7 +29,7 @@ namespace IceEngine
         void OnDestroy()
         {
             Manager.PlayerLeft(this);
-            if (character && !isLocalPlayer)
+            if (character)
             {
                 Destroy(character.gameObject);
             }
