@@ -101,12 +101,13 @@ public class Player : NetworkBehaviour
     }
 
     /// <summary>
-    /// Runs to the point unless the player is disabled, drilling or fishing.
+    /// Runs to the point unless the player is disabled, drilling or fishing, leaving its hole free.
     /// </summary>
     public virtual bool SetDestination(Vector3 newDestination)
     {
         if (myState == PlayerState.Disabled || myState == PlayerState.Drilling || myState == PlayerState.Fishing) { return false; }
 
+        if (MyHole != null) { MyHole.Occupied = false; MyHole = null; }
         StartRunning(newDestination);
         return true;
     }

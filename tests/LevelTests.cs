@@ -78,7 +78,14 @@ public class LevelTests
         Assert.True(Run(9, () => user.inFishingState));
         Assert.False(user.SetDestination(target));
         user.FishingLogic.ForceStopFishing();
-        Assert.True(user.SetDestination(target));
+        var first = Object.FindObjectOfType<DrillHole>();
+        var second = new Vector3(60, 0, 30);
+        Assert.True(user.SetDestination(second));
+        Assert.True(Run(10, () => reached == 2));
+        user.Drill();
+        Assert.True(Run(9, () => user.inFishingState));
+        Assert.False(first.Occupied);
+        Assert.Contains(Object.FindObjectsOfType<DrillHole>(), h => h.Occupied && h.transform.position == second);
 
         Game.CurrentCompetition.timeLeft = 1;
         Run(1.2f);
