@@ -61,7 +61,7 @@ public class AIPlayer : Player
     float rand = Random.value;
     int itemType = 0;
 
-    if(rand < Player.MIN_WATER_DEPTH) { itemType = 0; }
+    if(rand < 0.2f) { itemType = 0; }
     else if(rand < 0.4f) { itemType = 1; }
     else if(rand < 0.6f) { itemType = 2; }
     else if(rand < 0.8f) { itemType = 8; }
@@ -131,7 +131,7 @@ public class AIPlayer : Player
       navigation.enabled = !navigation.enabled;
       transform.position = new Vector3(transform.position.x, Terrain.activeTerrain.SampleHeight(transform.position) + 0.5f, transform.position.z);
       NavMeshHit hit;
-      if(NavMesh.SamplePosition(transform.position, out hit, 5f, 0))
+      if(NavMesh.SamplePosition(transform.position, out hit, 5f, NavMesh.AllAreas))
       {
         transform.position = hit.position + (Vector3.up * 0.5f);
       }

@@ -102,6 +102,7 @@ public class BattleArea : MonoBehaviour {
             else
             {
                 networkManager.client.RegisterHandler(SYNC_BATTLEMODE_MSG, Client_SyncBattleMode);
+                SetupCycleTimes(Game.CurrentCompetition.competitionTime * 60f);
                 networkManager.RequestBattleAreas();
             }
         }
@@ -294,6 +295,10 @@ public class BattleArea : MonoBehaviour {
 
         //Random position angle
         Terrain terrain = level.ActiveTerrain;
+        if (terrain == null)
+        {
+            terrain = Terrain.activeTerrain;
+        }
         float offsetDist = parent.radius - radius;
         float angle = Random.Range(0f, 360f);
         Vector3 pos = parent.transform.position;
@@ -387,7 +392,7 @@ public class BattleArea : MonoBehaviour {
                 }
                 break;
             case StormState.Shrinking:
-                if (Configure.Instance.VR)
+                if (Configure.Instance.VR && VRTutorial.Instance)
                 {
                     VRTutorial.Instance.Show(Translate.String("#STORM_STAGE_SHRINKING"), 10f, 0f);
                 }
@@ -427,7 +432,10 @@ public class BattleArea : MonoBehaviour {
         //Update timer
         moveTimer -= Time.deltaTime;
 
-        timerUI.TimeInSeconds = (uint)moveTimer;
+        if (timerUI)
+        {
+            timerUI.TimeInSeconds = (uint)moveTimer;
+        }
 
         if (playShrinkWarningSFX && moveTimer <= (preShrinkWarning.length - 3f))
         {
@@ -551,7 +559,7 @@ public class BattleArea : MonoBehaviour {
         float t = 0f;
         if(state == StormState.PreShrink)
         {
-            if (Configure.Instance.VR)
+            if (Configure.Instance.VR && VRTutorial.Instance)
             {
                 VRTutorial.Instance.Show(Translate.String("#STORM_STAGE_PRESHRINK"), 10f, 0f);
             }
@@ -560,7 +568,7 @@ public class BattleArea : MonoBehaviour {
         else if(state == StormState.Shrinking)
         {
             t = 1f - (moveTimer / TIME_SHRINKING);
-            if (Configure.Instance.VR)
+            if (Configure.Instance.VR && VRTutorial.Instance)
             {
                 VRTutorial.Instance.Show(Translate.String("#STORM_STAGE_SHRINKING"), 10f, 0f);
             }
@@ -669,7 +677,7 @@ public class BattleArea : MonoBehaviour {
         {
             if (!playerAtStorm)
             {
-                if (Configure.Instance.VR)
+                if (Configure.Instance.VR && VRTutorial.Instance)
                 {
                     VRTutorial.Instance.Show(Translate.String("#STORM_WARNING_MOVE_OUT"), 5f, 0f);
                 }
@@ -915,7 +923,7 @@ public class BattleArea : MonoBehaviour {
 
     public bool EndAreaContains(Vector3 position)
     {
-        return Vector3.Distance(visualizer.transform.position, position) <= visualizer.transform.localScale.x;
+        return Vector3.Distance(visualizer.transform.position, position) <= visualizer.transform.localScale.x * 0.5f;
     }
 
     #region PostFX

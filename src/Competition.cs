@@ -112,9 +112,9 @@ public class Competition
             }
             timeLeft = Mathf.Clamp(timeLeft, 0, float.MaxValue);
             TimeSpan t = TimeSpan.FromSeconds(timeLeft);
-            if (prevSeconds != t.Seconds)
+            if (prevSeconds != (int)t.TotalSeconds)
             {
-                prevSeconds = t.Seconds;
+                prevSeconds = (int)t.TotalSeconds;
                 timeLeftString = t.Minutes.ToString("D2") + ":" + t.Seconds.ToString("D2");
                 if (t.Hours > 0)
                 {

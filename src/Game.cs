@@ -162,7 +162,10 @@ public class Game : MonoBehaviour
 		using (WWW www = new WWW("http://ip.gameservice.example"))
 		{
 			yield return www;
-			Configure.Instance.PublicIP = www.text;
+			if (string.IsNullOrEmpty(www.error))
+			{
+				Configure.Instance.PublicIP = www.text;
+			}
 		}
 	}
 

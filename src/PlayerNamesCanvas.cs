@@ -54,7 +54,7 @@ public class PlayerNamesCanvas : MonoBehaviour {
 			return;
 		}
 
-		Destroy(names[player.transform]);
+		Destroy(names[player.transform].gameObject);
 		names.Remove(player.transform);
 	}
 

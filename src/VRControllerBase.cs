@@ -96,6 +96,9 @@ public class VRControllerBase : MonoBehaviour
     {
 		GameObject button = null;
 
+		if (!uiController)
+			return;
+
 		switch(tooltip) {
 			case Tooltip.Menu:
 				button = uiController.menuTooltip;
@@ -139,7 +142,7 @@ public class VRControllerBase : MonoBehaviour
 			SteamVR_Controller.Input((int)trackedController.controllerIndex).TriggerHapticPulse((ushort)UnityEngine.Mathf.Lerp(0, MAX_VIBRATION_STR, strength), Valve.VR.EVRButtonId.k_EButton_Axis0);
             if (controllerActions)
             {
-                controllerActions.TriggerHapticPulse(MAX_VIBRATION_STR);
+                controllerActions.TriggerHapticPulse((ushort)UnityEngine.Mathf.Lerp(0, MAX_VIBRATION_STR, strength));
             }
             yield return null;
 		}

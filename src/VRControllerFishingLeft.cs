@@ -223,7 +223,7 @@ public class VRControllerFishingLeft : VRControllerBase
             heightChangeTotal += heightChange[i];
         }
 
-        if (heightChangeTotal > 20.0f && player.MyRodState == PlayerFishingLogic.RodState.Down
+        if (heightChangeTotal > 0.2f && player.MyRodState == PlayerFishingLogic.RodState.Down
             && !lineController.isBusy && player.FishTimer >= 1.75f)
         {
             player.PullUp();

@@ -240,7 +240,7 @@ public class VRControllerFishingRight : VRControllerBase
             return;
         }
         Clickable c = e.target.GetComponent<Clickable>();
-        if (c == null)
+        if (c == null && e.target.parent != null)
         {
             c = e.target.parent.GetComponent<Clickable>();
         }

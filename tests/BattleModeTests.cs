@@ -101,6 +101,11 @@ public class BattleModeTests
         Assert.Equal(storm.fishingAreas.Select(area), copy.fishingAreas.Select(area));
         Assert.Equal((storm.state, storm.currentAreaIndex), (copy.state, copy.currentAreaIndex));
         Assert.True(storm.visualizer.transform.position == copy.visualizer.transform.position);
+
+        // The client's storm too shrinks over 30 s of a 5 minute round.
+        LevelTests.Run(30, () => copy.state == BattleArea.StormState.Shrinking);
+        LevelTests.Run(10);
+        Assert.Equal(2 * Mathf.Lerp(copy.currentArea.radius, copy.nextArea.radius, 1 - copy.moveTimer / 30), copy.visualizer.transform.localScale.x, 3);
         client.StopClient();
         server.StopHost();
         Configure.Instance.IsOnline = false;

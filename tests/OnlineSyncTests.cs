@@ -166,7 +166,7 @@ public class OnlineSyncTests
         LobbyTests.Run(() => level.Players.Length == 1);
         Assert.Single(level.Players);
         Assert.True(other == null);
-        Assert.Null(canvas.GetComponentInChildren<Text>());
+        Assert.Equal(0, canvas.transform.childCount);
         NetworkServer.Shutdown();
     }
 

@@ -1,4 +1,5 @@
 using System.Linq;
+using System.Reflection;
 using BaitAndEquipment;
 using IceEngine;
 using UnityEngine;
@@ -100,6 +101,13 @@ public class VRControllerTests
             hand.SetTooltip(VRControllerBase.Tooltip.Menu, true);
             Assert.True(ui.menuTooltip.activeSelf);
         }
+        // A kind with no model given still gets its canvas.
+        var bare = new GameObject("bare");
+        bare.SetActive(false);
+        var plain = bare.AddComponent<VRControllerBase>();
+        typeof(VRControllerBase).GetField("canvasPrefab", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(plain, new GameObject("canvas"));
+        bare.SetActive(true);
+        Assert.True(plain.Canvas != null && plain.UI == null);
         Headset(null);
         GameScreen top = new GameObject("top").AddComponent<GameScreen>();
         var vive = Hand<VRControllerBase>("hand");
@@ -122,7 +130,7 @@ public class VRControllerTests
         hand.TriggerPulse(0.5f, 0.09f);
         Host.Frames(10);
         Assert.Equal(Enumerable.Repeat((ushort)1999, 6), device.pulses);
-        Assert.Equal(Enumerable.Repeat((ushort)3999, 6), hand.ControllerActions.pulses);
+        Assert.Equal(Enumerable.Repeat((ushort)1999, 6), hand.ControllerActions.pulses);
         device.pulses.Clear();
         hand.TriggerPulse(2, 0.04f, 0.2f, 3);
         Host.Frames(5);
@@ -160,16 +168,16 @@ public class VRControllerTests
         Pull(left);
         Assert.Equal(Down, player.MyRodState);
 
-        // Once the lure has fished 1.75 s at its depth a flick raises it: 25 up at once, not 18
-        // up in a second.
+        // Once the lure has fished 1.75 s at its depth a flick raises it: 0.3 up at once, not
+        // 0.15 up in a second.
         LevelTests.Run(5);
         for (int i = 0; i < 80; i++)
         {
-            left.transform.position += Vector3.up * 0.3f;
+            left.transform.position += Vector3.up * 0.0025f;
             Host.Frames(1);
         }
         Assert.Equal(Down, player.MyRodState);
-        left.transform.position += Vector3.up * 25;
+        left.transform.position += Vector3.up * 0.3f;
         Host.Frames(1);
         Assert.Equal(Up, player.MyRodState);
     }
@@ -336,6 +344,13 @@ public class VRControllerTests
         Assert.False(light.highlight.activeSelf);
         Pull(right);
         Assert.False(EquipmentPanel.PanelDisplaying);
+
+        // A top-level object with nothing to click still lights up.
+        GameObject rock = Target("rock", new Vector3(0.5f, 0, 5), Vector3.one);
+        HighlightObject rockLight = Host.Wire(rock.AddComponent<HighlightObject>());
+        Host.Frames(1);
+        Point(right, rock);
+        Assert.True(rockLight.highlight.activeSelf);
     }
 
     [Fact]

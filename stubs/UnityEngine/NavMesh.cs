@@ -11,6 +11,8 @@ namespace UnityEngine
 
     public static class NavMesh
     {
+        public const int AllAreas = -1;
+
         public static bool SamplePosition(Vector3 sourcePosition, out NavMeshHit hit, float maxDistance, int areaMask)
         {
             hit = new NavMeshHit { position = sourcePosition };
