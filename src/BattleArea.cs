@@ -295,10 +295,6 @@ public class BattleArea : MonoBehaviour {
 
         //Random position angle
         Terrain terrain = level.ActiveTerrain;
-        if (terrain == null)
-        {
-            terrain = Terrain.activeTerrain;
-        }
         float offsetDist = parent.radius - radius;
         float angle = Random.Range(0f, 360f);
         Vector3 pos = parent.transform.position;

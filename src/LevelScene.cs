@@ -34,7 +34,11 @@ public class LevelScene : GameScreen
     [HideInInspector] public FishingPosition fishingPositions;
     StartEndArea startArea;
 
-    public Terrain ActiveTerrain { get; private set; }
+    Terrain terrain;
+    /// <summary>
+    /// The level's own terrain, or the scene's when the level has none.
+    /// </summary>
+    public Terrain ActiveTerrain => terrain ? terrain : Terrain.activeTerrain;
     public Player LocalPlayer { get; private set; }
     /// <summary>
     /// The local player first, then the AI players or the online players.
@@ -47,7 +51,7 @@ public class LevelScene : GameScreen
     void Awake()
     {
         Configure.Instance.CurrentLevel = this;
-        ActiveTerrain = GetComponentInChildren<Terrain>();
+        terrain = GetComponentInChildren<Terrain>();
         fishingPositions = GetComponentInChildren<FishingPosition>();
         startArea = GetComponent<StartEndArea>();
         battleArea = GetComponentInChildren<BattleArea>();
