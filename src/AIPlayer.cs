@@ -602,8 +602,7 @@ public class AIPlayer : Player
   Fishes RandomFish()
   {
     // One bit per species. An index of 2 gives flag value 4.
-    Fishes fish = (Fishes) (1 << Random.Range(0, FishStats.FISH_TYPE_COUNT));
-    return fish;
+    return (Fishes) (1 << Random.Range(0, FishStats.FISH_TYPE_COUNT));
   }
 
   int activity = 1;
@@ -625,12 +624,8 @@ public class AIPlayer : Player
 
   public override bool OnSerialize(NetworkWriter writer, bool forceAll)
   {
-    bool result = false;
-
     // This class adds no state of its own to the network data.
-    result = result || base.OnSerialize(writer, forceAll);
-
-    return result;
+    return base.OnSerialize(writer, forceAll);
   }
 
   public override void OnDeserialize(NetworkReader reader, bool initialState)

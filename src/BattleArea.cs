@@ -736,8 +736,7 @@ public class BattleArea : MonoBehaviour {
         float dx = worldPos.x - visualizer.transform.position.x;
         float dz = worldPos.z - visualizer.transform.position.z;
         float r = visualizer.transform.localScale.x * 0.5f;
-        bool val = (r * r) > (dx * dx + dz * dz);
-        return val;
+        return (r * r) > (dx * dx + dz * dz);
     }
 
     void MoveTowardsNext()

@@ -32,7 +32,7 @@ public class FishingSceneCharm : MonoBehaviour
         }
         var mr = GetComponent<MeshRenderer>();
         mr.enabled = false;
-        charmObject = Instantiate(charm.charmObject) as GameObject;
+        charmObject = Instantiate(charm.charmObject);
         charmObject.transform.localScale = Vector3.one * charm.scaleMultiplier;
         charmObject.transform.localPosition = Vector3.zero;
         charmObject.transform.SetParent(transform, false);

@@ -191,7 +191,7 @@ public class SingleGameSetupScene : GameScreen
         playerAmount = ParsePlayersText(maxPlayersInput.text);
         if (uint.TryParse(maxPlayersInput.text, out playerAmount))
         {
-            playerAmount = (uint)Mathf.Clamp((uint)playerAmount, MIN_ONLINE_PLAYERS, MAX_ONLINE_PLAYERS);
+            playerAmount = (uint)Mathf.Clamp(playerAmount, MIN_ONLINE_PLAYERS, MAX_ONLINE_PLAYERS);
             maxPlayersInput.text = playerAmount.ToString();
         }
         else
@@ -396,7 +396,7 @@ public class SingleGameSetupScene : GameScreen
             else
             {
                 queuedFade = string.Empty;
-                mapFadeRoutine = (Coroutine) StartCoroutine(FadeBackgrounds(mapID));
+                mapFadeRoutine = StartCoroutine(FadeBackgrounds(mapID));
             }
         }
     }
@@ -452,7 +452,7 @@ public class SingleGameSetupScene : GameScreen
         }
         else
         {
-            mapFadeRoutine = (Coroutine) this.StartCoroutine(FadeBackgrounds(queuedFade));
+            mapFadeRoutine = this.StartCoroutine(FadeBackgrounds(queuedFade));
             queuedFade = string.Empty;
         }
     }

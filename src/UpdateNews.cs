@@ -140,20 +140,17 @@ public class UpdateNewsObject : MonoBehaviour
     int GetTodayDate()
     {
         DateTime time = DateTime.Now;
-        int res = time.Year * 10000 + time.Month * 100 + time.Day;
-        return res;
+        return time.Year * 10000 + time.Month * 100 + time.Day;
     }
 
     int GetShowDate()
     {
-        int res = year * 10000 + month * 100 + day;
-        return res;
+        return year * 10000 + month * 100 + day;
     }
 
     int GetUntilDate()
     {
-        int res = endYear * 10000 + endMonth * 100 + endDay;
-        return res;
+        return endYear * 10000 + endMonth * 100 + endDay;
     }
 
     public void Reset()
