@@ -55,7 +55,7 @@ public class AIPlayer : Player
 			// The integer Random.Range excludes its maximum, so the +1 makes the last drill and
 			// rod selectable. IDs start at 1.
 			drill.EquipDrill(Random.Range(1, ItemManager.Instance.AmountOfDrills + 1));
-			Inventory.EquipItem(ItemManager.Instance.GetItemID(6, Random.Range(1, ItemManager.Instance.AmountOfRods + 1)));
+			Inventory.EquipItem(ItemManager.Instance.GetItemID(ItemManager.ROD, Random.Range(1, ItemManager.Instance.AmountOfRods + 1)));
 		}
 
     float rand = Random.value;

@@ -885,7 +885,7 @@ public class BattleArea : MonoBehaviour {
         Vector3 rotationOffsetToFishingArea = Quaternion.Euler(0f, Random.Range(0f, 360f), 0f) * (Vector3.forward * distance);
         drillablePosition = offset + rotationOffsetToFishingArea;
         drillablePosition.y = level.ActiveTerrain.SampleHeight(drillablePosition);
-        if(level.GetWaterDepth(drillablePosition) < 0.2f)
+        if(level.GetWaterDepth(drillablePosition) < Player.MIN_WATER_DEPTH)
         {
             return false;
         }

@@ -100,7 +100,7 @@ public class Configure {
         PlayerPrefs.SetInt("ManualDrilling", manualDrilling ? 1 : 0);
         PlayerPrefs.Save();
 		storage.Seek("game_config", true);
-		storage.Write("1.9.4");
+		storage.Write(Game.version);
 		storage.Flush();
 	}
 
@@ -108,9 +108,9 @@ public class Configure {
 	{
 		storage.Seek("game_config", false);
 		string version = storage.ReadString(string.Empty);
-        // Save always writes "1.9.4", so migration runs only for data left by another version. A
+        // Save always writes Game.version, so migration runs only for data left by another version. A
         // missing marker reads as an empty string. It runs before any PlayerPrefs value is read.
-        if (version != "1.9.4") {
+        if (version != Game.version) {
             CheckVersionChanges(version);
         }
 		AudioVolume = PlayerPrefs.GetFloat("Volume", 0.5f); 

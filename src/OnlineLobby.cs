@@ -125,7 +125,7 @@ public class OnlineLobby : GameScreen {
 			checkIfRoundStartedTimer = 5;
 			NetworkSystem.IntegerMessage msg = new NetworkSystem.IntegerMessage();
 			if (NetworkManager.singleton.client != null && NetworkManager.singleton.client.isConnected)
-				NetworkManager.singleton.client.Send(203, msg);
+				NetworkManager.singleton.client.Send(MessageID.CheckRoundStarted, msg);
 		}
 		checkIfRoundStartedTimer -= Time.deltaTime;
 	}
@@ -270,7 +270,7 @@ public class OnlineLobby : GameScreen {
 				LocalPlayer.SetLobbyReady( !LocalPlayer.LobbyReady );
 				} );
 			NetworkSystem.IntegerMessage msg = new NetworkSystem.IntegerMessage();
-			NetworkManager.singleton.client.Send( 212, msg );
+			NetworkManager.singleton.client.Send( MessageID.JoinedLobby, msg );
 		}
 	}
 
