@@ -183,11 +183,11 @@ public class AIPlayer : Player
     // New positions are only searched on the frame the state turns Idle, not on every idle frame.
     // Idle after arriving to drill is skipped. A forced search is consumed here, so it retries
     // once per request.
-    bool state = (myState == PlayerState.Idle && myState != prevState && startDrillingOnStop == false);
-    state = state || forceFindNewPosition;
+    bool findNewPosition = (myState == PlayerState.Idle && myState != prevState && startDrillingOnStop == false);
+    findNewPosition = findNewPosition || forceFindNewPosition;
     forceFindNewPosition = false;
 
-    if(state)
+    if(findNewPosition)
     {
       FindNewPosition();
     }

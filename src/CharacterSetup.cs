@@ -184,7 +184,7 @@ public class CharacterSetup : MonoBehaviour
 
     public string GetRandomFreeCharm()
     {
-        List<int> freeColorIndex = new List<int>();
+        List<int> freeCharmIndex = new List<int>();
         for (int i = 0; i < charms.Length; i++)
         {
             if (charms[i] == null)
@@ -194,14 +194,14 @@ public class CharacterSetup : MonoBehaviour
             }
             if (charms[i].price == 0)
             {
-                freeColorIndex.Add(i);
+                freeCharmIndex.Add(i);
             }
         }
-        if (freeColorIndex.Count == 0)
+        if (freeCharmIndex.Count == 0)
         {
             return charms[0].id;
         }
-        int index = freeColorIndex[Random.Range(0, freeColorIndex.Count)];
+        int index = freeCharmIndex[Random.Range(0, freeCharmIndex.Count)];
         return charms[index].id;
     }
 
@@ -286,18 +286,18 @@ public class CharacterSetup : MonoBehaviour
         return false;
     }
 
-    public bool OwnColor(string hatID)
+    public bool OwnColor(string colorID)
     {
         for (int i = 0; i < ownedColors.Count; i++)
         {
-            if (ownedColors[i].Equals(hatID))
+            if (ownedColors[i].Equals(colorID))
             {
                 return true;
             }
         }
         for (int i = 0; i < colors.Length; i++)
         {
-            if (colors[i].price == 0 && colors[i].id.Equals(hatID))
+            if (colors[i].price == 0 && colors[i].id.Equals(colorID))
             {
                 return true;
             }

@@ -340,22 +340,22 @@ public struct HostData
     public override string ToString() {
         // Only a hash of the password goes on the line, so FromString gets the hash back in
         // password, never the plain text. An empty password stays empty.
-        string str2 = string.IsNullOrEmpty(password) ? string.Empty : password.ToHash();
-        string str1 = time;
+        string passwordHash = string.IsNullOrEmpty(password) ? string.Empty : password.ToHash();
+        string timeText = time;
 
         // With gameMode 1 the time column is always "-".
         if (gameMode == 1) {
-            str1 = "-";
+            timeText = "-";
         } else if (LevelScene.HasStarted) {
             // Shows whole minutes left before the configured time, e.g. timeLeft 185.7 with time
             // "10" gives 185 / 60 = 3, so "3/10".
-            str1 = ((int)Game.CurrentCompetition.timeLeft / 60).ToString() + "/" + time;
+            timeText = ((int)Game.CurrentCompetition.timeLeft / 60).ToString() + "/" + time;
         }
 
         // Fields are joined by ':', so no field may itself contain a colon, or every later field
         // shifts on parsing. The trailing colon makes Split yield one extra empty part, which
         // FromString ignores.
-        return string.Format("{0}:{1}:{2}:{3}:{4}:{5}:{6}:{7}:{8}:{9}:{10}:{11}:{12}:", ip, name, map, gameMode, season, dayTime, players, maxPlayers, str1, port, id, str2, version);
+        return string.Format("{0}:{1}:{2}:{3}:{4}:{5}:{6}:{7}:{8}:{9}:{10}:{11}:{12}:", ip, name, map, gameMode, season, dayTime, players, maxPlayers, timeText, port, id, passwordHash, version);
     }
 
     public string ToStringExtended() {

@@ -143,11 +143,11 @@ public class OnlineLobby : GameScreen {
 		string level = Configure.Instance.ActiveLevel;
 		if ( string.IsNullOrEmpty( level ) ) return;
 
-		int boutTime = (int)Game.CurrentCompetition.competitionType;
-		int gameMode = Game.CurrentCompetition.competitionTime;
+		int gameMode = (int)Game.CurrentCompetition.competitionType;
+		int boutTime = Game.CurrentCompetition.competitionTime;
 
 		PopupMapInfo popup = (PopupMapInfo)ScreenManager.Instance.PushPopup("PopUpMapInfo", string.Empty, string.Empty, string.Empty);
-		popup.Initialize( level, boutTime == 1 ? 0 : gameMode );
+		popup.Initialize( level, gameMode == 1 ? 0 : boutTime );
 	}
 
 	private void CompetitionChanged( CompetitionSetupMessage msg ) {
@@ -213,8 +213,8 @@ public class OnlineLobby : GameScreen {
 	private void RefreshPlayersList( OnlinePlayerManager player ) {
 		if ( !gameObject.activeInHierarchy ) return;
 		// Clear the list..
-		for ( int i = playerListContent.childCount, n = 0; n < i; n++ ) {
-			Destroy( playerListContent.GetChild( n ).gameObject );
+		for ( int n = playerListContent.childCount, i = 0; i < n; i++ ) {
+			Destroy( playerListContent.GetChild( i ).gameObject );
 		}
 		// Then populate it
 		StartCoroutine(RefreshPlayersCoroutine());
