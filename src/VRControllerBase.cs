@@ -136,13 +136,14 @@ public class VRControllerBase : MonoBehaviour
 	private IEnumerator LongVibration(float length, float strength)
     {
 		strength = Mathf.Clamp01(strength);
+		ushort pulse = (ushort)UnityEngine.Mathf.Lerp(0, MAX_VIBRATION_STR, strength);
 
 		for (float i = 0; i < length; i += Time.deltaTime)
         {
-			SteamVR_Controller.Input((int)trackedController.controllerIndex).TriggerHapticPulse((ushort)UnityEngine.Mathf.Lerp(0, MAX_VIBRATION_STR, strength), Valve.VR.EVRButtonId.k_EButton_Axis0);
+			SteamVR_Controller.Input((int)trackedController.controllerIndex).TriggerHapticPulse(pulse, Valve.VR.EVRButtonId.k_EButton_Axis0);
             if (controllerActions)
             {
-                controllerActions.TriggerHapticPulse((ushort)UnityEngine.Mathf.Lerp(0, MAX_VIBRATION_STR, strength));
+                controllerActions.TriggerHapticPulse(pulse);
             }
             yield return null;
 		}
