@@ -253,10 +253,6 @@ public class BattleArea : MonoBehaviour {
         SetupCycleTimes(CompetitionSetup.Instance.competitionTime);
         int count = cycleCount;
         Terrain terrain = level.ActiveTerrain;
-        if (terrain == null)
-        {
-            terrain = Terrain.activeTerrain;
-        }
         float maxRadius = terrain.terrainData.size.x * 0.5f;
         for (int i = 1; i < count; i++)
         {
